@@ -164,7 +164,7 @@ public class AI : MonoBehaviour
         //Aggro
         if (RoomMultiplayerMenu.instance)
         {
-            if (AmmoDisplay.instance.mode == MenuMode.Deathmatch && Vector3.Distance(player.transform.position, transform.position) <= AggroRadius)
+            if (RoomMultiplayerMenu.instance.mode == MenuMode.Deathmatch && Vector3.Distance(player.transform.position, transform.position) <= AggroRadius)
             {
                 RaycastHit hit;
                 // The linecast must first hit the player's own collider; any other collider in
@@ -227,7 +227,7 @@ public class AI : MonoBehaviour
 
         // In Deathmatch only player-tagged objects are chased; any other target is dropped back to
         // Idle.
-        if (AmmoDisplay.instance.mode == MenuMode.Deathmatch && !objectToAttack.CompareTag("Player"))
+        if (RoomMultiplayerMenu.instance.mode == MenuMode.Deathmatch && !objectToAttack.CompareTag("Player"))
         {
             objectToAttack = null;
             state = States.Idle;
@@ -467,6 +467,12 @@ public class AI : MonoBehaviour
             navMeshAgent.stoppingDistance = orignStopDist;
         }
         if (health <= 0) return;
+        health -= dmg;
+        if (health <= 0)
+        {
+            StartCoroutine(FuckingDieMotherfucker()); //die into a ragdoll with the same texture
+            return;
+        }
 
         // With state nul Update runs neither branch until WaitForReact restores Idle.
         state = States.nul; //turn off AI temporarily.

@@ -24,6 +24,7 @@ public class AmmoDisplay : MonoBehaviour {
 	private float color;
 	
 	void Awake(){
+		instance = this;
 		weaponManager  = gameObject.GetComponent<WeaponManager>();
 	}
 	
@@ -41,7 +42,7 @@ public class AmmoDisplay : MonoBehaviour {
 
 			}
 	
-		if(weaponscript.GunType==WeaponScript.gunType.ASSAULTRIFLE){
+		if(weaponscript.GunType==WeaponScript.gunType.MACHINE_GUN){
 			
 		bulletsLeft=weaponscript.machineGun.bulletsLeft;
 		

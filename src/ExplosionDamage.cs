@@ -68,7 +68,7 @@ public class ExplosionDamage : MonoBehaviour {
                         enemyScript2.ApplyDamage((int)damage);
                     }
                 }
-                else if (hit.transform.root != RoomMultiplayerMenu.instance.Player)
+                else if (hit.transform.root.gameObject != RoomMultiplayerMenu.instance.Player)
                 {
                     if (hit.transform.root.GetComponent<PlayerNetworkController>())
                     {

@@ -1,0 +1,20 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Each test starts from an empty engine: no objects, time 0, prefs and rooms cleared.</summary>
+public abstract class EngineTest : IDisposable
+{
+	protected EngineTest()
+	{
+		EngineLoop.Reset();
+		RoomMultiplayerMenu.Awooledweops = RoomMultiplayerMenu.AllWeapons;
+	}
+
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+	}
+}
