@@ -103,7 +103,9 @@ public static class Host
 	{
 		GameObject go = GameObject.Find(label);
 		Button button = go ? go.GetComponent<Button>() : null;
-		if (button) button.onClick.Invoke();
+		if (button) {
+			if (button.IsInteractable()) button.onClick.Invoke();
+		}
 		else IMGUIHost.Click(label);
 	}
 
@@ -142,7 +144,7 @@ public static class Host
 		return go.transform.parent ? Path(go.transform.parent.gameObject) + "/" + go.name : go.name;
 	}
 
-	/// <summary>The IMGUI text that changed since the last call, Debug output and opened URLs.</summary>
+	/// <summary>The IMGUI text that changed since the last call.</summary>
 	public static string Changes()
 	{
 		var sb = new StringBuilder();
@@ -151,9 +153,8 @@ public static class Host
 			foreach (string text in drawn) sb.AppendLine("  " + text);
 			lastDrawn = drawn;
 		}
-		foreach (string log in Debug.Output) sb.AppendLine("log: " + log);
+		// Debug output and opened URLs are printed by the engine stand-in as they happen.
 		Debug.Output.Clear();
-		foreach (string url in Application.OpenedUrls) sb.AppendLine("url: " + url);
 		Application.OpenedUrls.Clear();
 		return sb.ToString();
 	}

@@ -8,12 +8,12 @@ public class PlayerDamage : Photon.MonoBehaviour {
 	public float currentHp = 100;
 
 	/// <summary>
-	/// Only the owner's copy (or a player without a view) takes the damage. At 0 or below the
+	/// In a room only the owner's copy (or a player without a view) takes the damage. At 0 or below the
 	/// player leaves the survivors and is destroyed; a dead player takes no more damage.
 	/// </summary>
 	[PunRPC]
 	public void ApplyDamage(float damage) {
-		if (photonView && !photonView.isMine)
+		if (PhotonNetwork.room != null && photonView && !photonView.isMine)
 			return;
 		if (currentHp <= 0)
 			return;

@@ -588,6 +588,8 @@ namespace UnityEngine {
 			Time.s_Delta = FrameTime * Time.s_TimeScale;
 			try {
 				s_Phase = Phase.Early;
+				// Destroys asked for between frames (by the host, or in an Awake it caused) land first.
+				ProcessDestroys();
 				RunTimers();
 				RunStarts();
 				s_Phase = Phase.Fixed;

@@ -458,7 +458,7 @@ namespace UnityEngine {
 				if (aboveGround && motion.y < 0f && min.y + motion.y < 0f) {
 					float t = -min.y / motion.y;
 					if (t < 0f) t = 0f;
-					if (t <= tBest) {
+					if (t < tBest || (cBest == null && t <= tBest)) {
 						tBest = t;
 						nBest = new Vector3(0, 1, 0);
 						cBest = null;
