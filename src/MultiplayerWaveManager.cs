@@ -302,8 +302,8 @@ public class MultiplayerWaveManager : Photon.PunBehaviour
 
 
         //If its time to spawn
-        if (aiAlive.Count != RoomMultiplayerMenu.instance.maxAi * PhotonNetwork.room.PlayerCount &&
-            RoomMultiplayerMenu.instance.maxAi * PhotonNetwork.room.PlayerCount > aiAlive.Count)
+        if (aiAlive.Count != maxAi &&
+            maxAi > aiAlive.Count)
         {
             //Set the ammount of ai left to spawn and display it on text.
             int aiLeftToSpawn = 0;

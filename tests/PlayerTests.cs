@@ -285,8 +285,7 @@ public class PlayerTests : EngineTest
 		MultiplayerAi edge = Bot(new Vector3(10, 1, 16.9f));
 		MultiplayerAi outside = Bot(new Vector3(15.8f, 1, 12));
 
-		// It blows on the floor: on impact, or at its timeout while the ground plane hides the floor box.
-		Press(KeyCode.Mouse0, 3.2f);
+		Press(KeyCode.Mouse0, 0.3f);
 		Assert.InRange(Object.FindObjectOfType<ExplosionDamage>().transform.position.z, 11.9f, 12.1f);
 		Assert.InRange(100f - edge.health, 4f, 20f);
 		Assert.Equal(100f, outside.health);

@@ -72,6 +72,8 @@ public class WaveTests : EngineTest {
 		MultiplayerWaveManager m = Survival(3, 2, 1);
 		RoomMultiplayerMenu room = RoomMultiplayerMenu.instance;
 		string msg1 = m.zombieWaves[0].msg, msg2 = m.zombieWaves[1].msg;
+		// Wave 2's zombie comes straight ahead of the player's gun.
+		m.zombieWaves[1].spawnPoints.RemoveAll(p => p.position.x != room.team_1.spawnPoint.position.x);
 		Run(2.2f);
 		Assert.Equal("The next wave begins in 2 seconds.", m.timeBetweenWavesCountdownText.text);
 		Assert.Equal("Wave#: 1/2", m.currentWaveText.text);
@@ -114,8 +116,11 @@ public class WaveTests : EngineTest {
 		Assert.Equal(starts + 1, Heard(m.startWaveSound));
 		Assert.Equal(0, Heard(m.WaveMultiplayerWinSound));
 
-		Kill(m.aiAlive[0]);
+		Input.Hold(KeyCode.Mouse0);
+		RunUntil(() => m.aiAlive.Count == 0, 5f);
+		Input.Release(KeyCode.Mouse0);
 		Run(2f);
+		Assert.Equal("Kills: 1", m.killsText.text);
 		Assert.Equal(1, Heard(m.WaveMultiplayerWinSound));
 		Assert.Empty(m.zombieWaves);
 		Assert.False(m.timeBetweenWavesCountdownText.gameObject.activeSelf);
@@ -143,15 +148,13 @@ public class WaveTests : EngineTest {
 	public void SurvivalSpawnsUpToMaxAiPerPlayer() {
 		MultiplayerWaveManager m = Survival(2, 6, 1);
 		RoomMultiplayerMenu.instance.maxAi = 1;
-		RunUntil(() => m.aiAlive.Count == 1);
-		Run(1f);
-		Assert.Single(m.aiAlive);
 		PhotonNetwork.AddRemotePlayer("Friend");
-		Run(0.1f);
+		RunUntil(() => m.aiAlive.Count == 2);
+		Run(1f);
 		Assert.Equal(2, m.aiAlive.Count);
 	}
 
-	[Fact(Skip = "MultiplayerWaveManager computes the maxAILimit cap at the wave start but spawns against maxAi x players")]
+	[Fact]
 	public void SurvivalSpawnsNoMoreThanMaxAILimit() {
 		MultiplayerWaveManager m = Survival(2, 6, 1);
 		RoomMultiplayerMenu.instance.maxAi = 3;
