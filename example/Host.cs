@@ -98,14 +98,17 @@ public static class Host
 		return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
 	}
 
-	// An IMGUI button by its label, or a uGUI Button on an active object of that name.
+	// A uGUI Button on an active object of that name, or an IMGUI button by its label: a mouse down
+	// in its rect where it is on screen, else the next button drawn with that label.
 	static void Click(string label)
 	{
 		GameObject go = GameObject.Find(label);
 		Button button = go ? go.GetComponent<Button>() : null;
+		IMGUIHost.Item drawn = IMGUIHost.Drawn.FirstOrDefault(i => i.Kind == "Button" && i.Text == label);
 		if (button) {
 			if (button.IsInteractable()) button.onClick.Invoke();
 		}
+		else if (drawn != null) IMGUIHost.QueueMouseDown(new Vector2(drawn.Rect.x + drawn.Rect.width / 2, drawn.Rect.y + drawn.Rect.height / 2));
 		else IMGUIHost.Click(label);
 	}
 

@@ -57,7 +57,6 @@ public static partial class Scenes
 			MenuButton(serverMenu, region.ToUpper(), () => chose.SendMessage(region));
 		foreach (string region in new[] { "us", "eu", "asia", "ru" })
 			MenuButton(serverMenu, "Portal " + region.ToUpper(), () => portal.SendMessage(region));
-		MenuButton(serverMenu, "Characters", chose.OpenCharacterMenu);
 
 		var picker = Prefabs.Make("MaxAi", lobby, Vector3.zero).AddComponent<ListHandlerMaxAi>();
 		picker.text = Prefabs.Make("MaxAiText", lobby, Vector3.zero).AddComponent<Text>();
@@ -78,6 +77,8 @@ public static partial class Scenes
 		slots.loadingPan = Prefabs.Make("Loading", characterPanel, Vector3.zero, false);
 		Prefabs.Make("LoadingText", slots.loadingPan, Vector3.zero).AddComponent<Text>().text = "Loading...";
 		MenuButton(characterPanel, "Close", chose.CloseCharacterMenu);
+		// The panel's button opens it and has it list the characters.
+		MenuButton(serverMenu, "Characters", () => { chose.OpenCharacterMenu(); slots.refresh(); });
 		using (EngineLoop.Assets()) {
 			slots.team_prefab = Prefabs.Make("CharacterButton", null, Vector3.zero);
 			slots.team_prefab.AddComponent<Image>();

@@ -3,10 +3,6 @@ using System.Collections.Generic;
 
 namespace ExitGames.Client.Photon {
 	public class Hashtable : Dictionary<object, object> {
-		public Hashtable() { }
-
-		public Hashtable(int capacity) : base(capacity) { }
-
 		/// <summary>A missing key reads null, as Photon's table does; setting adds or replaces.</summary>
 		public new object this[object key] {
 			get {
@@ -14,14 +10,6 @@ namespace ExitGames.Client.Photon {
 				return TryGetValue(key, out value) ? value : null;
 			}
 			set { base[key] = value; }
-		}
-
-		public override string ToString() {
-			List<string> parts = new List<string>();
-			foreach (KeyValuePair<object, object> pair in this) {
-				parts.Add(pair.Key + "=" + pair.Value);
-			}
-			return "{" + string.Join(", ", parts) + "}";
 		}
 	}
 }

@@ -15,7 +15,6 @@ public static class PhotonNetwork {
 
 	static bool isConnected;
 	static bool inLobby;
-	static bool autoJoinLobbyField;
 	static Room currentRoom;
 	static PhotonPlayer localPlayer;
 	static List<PhotonPlayer> remotePlayers;
@@ -37,7 +36,6 @@ public static class PhotonNetwork {
 	static void ResetState() {
 		isConnected = false;
 		inLobby = false;
-		autoJoinLobbyField = true;
 		currentRoom = null;
 		localPlayer = new PhotonPlayer(true, -1, "");
 		remotePlayers = new List<PhotonPlayer>();
@@ -50,7 +48,6 @@ public static class PhotonNetwork {
 		gameVersion = null;
 		CloudRegion = CloudRegionCode.none;
 		AuthValues = null;
-		lobby = TypedLobby.Default;
 	}
 
 	// ---- connection ----
@@ -68,26 +65,9 @@ public static class PhotonNetwork {
 		get { return serverSettings; }
 	}
 
-	/// <summary>When true (the default) reaching the master server joins the lobby (OnJoinedLobby);
-	/// otherwise OnConnectedToMaster is sent.</summary>
-	public static bool autoJoinLobby {
-		get { return autoJoinLobbyField; }
-		set { autoJoinLobbyField = value; }
-	}
-
 	public static bool connected {
 		get { return isConnected; }
 	}
-
-	public static bool connectedAndReady {
-		get { return isConnected; }
-	}
-
-	public static bool insideLobby {
-		get { return inLobby; }
-	}
-
-	public static TypedLobby lobby { get; set; }
 
 	public static string connectionStateDetailed {
 		get {
@@ -101,8 +81,7 @@ public static class PhotonNetwork {
 		}
 	}
 
-	/// <summary>Connects to the given region at once; sends OnConnectedToPhoton, then OnJoinedLobby
-	/// (or OnConnectedToMaster without autoJoinLobby).</summary>
+	/// <summary>Connects to the given region at once and joins the lobby.</summary>
 	public static bool ConnectToRegion(CloudRegionCode region, string gameVersion) {
 		return Connect(region, true, gameVersion);
 	}
@@ -125,38 +104,20 @@ public static class PhotonNetwork {
 		isConnected = true;
 		CloudRegion = region;
 		connectTime = Time.unscaledTime;
-		localPlayer.UserId = AuthValues != null ? AuthValues.UserId : null;
-		SendMonoMessage("OnConnectedToPhoton");
-		ReachMaster();
+		inLobby = true;
 		return true;
 	}
 
-	static void ReachMaster() {
-		if (!isConnected) {
-			return;
-		}
-		if (autoJoinLobbyField) {
-			inLobby = true;
-			SendMonoMessage("OnJoinedLobby");
-		} else {
-			SendMonoMessage("OnConnectedToMaster");
-		}
-	}
-
-	/// <summary>Leaves the room if in one (OnLeftRoom) and sends OnDisconnectedFromPhoton to all scripts.</summary>
+	/// <summary>Leaves the room if in one and sends OnDisconnectedFromPhoton to all scripts.</summary>
 	public static void Disconnect() {
 		if (!isConnected) {
 			return;
 		}
-		bool wasInRoom = currentRoom != null;
-		if (wasInRoom) {
+		if (currentRoom != null) {
 			LeftRoomCleanup();
 		}
 		isConnected = false;
 		inLobby = false;
-		if (wasInRoom) {
-			SendMonoMessage("OnLeftRoom");
-		}
 		SendMonoMessage("OnDisconnectedFromPhoton");
 	}
 
@@ -171,20 +132,11 @@ public static class PhotonNetwork {
 		}
 	}
 
-	public static int ServerTimestamp {
-		get { return (int)(time * 1000.0); }
-	}
-
 	// ---- players ----
 
 	/// <summary>The local player (ID -1 outside a room).</summary>
 	public static PhotonPlayer player {
 		get { return localPlayer; }
-	}
-
-	public static string playerName {
-		get { return localPlayer.NickName; }
-		set { localPlayer.NickName = value; }
 	}
 
 	internal static int MasterClientId {
@@ -214,28 +166,16 @@ public static class PhotonNetwork {
 		}
 	}
 
-	public static PhotonPlayer[] otherPlayers {
-		get {
-			if (currentRoom == null) {
-				return new PhotonPlayer[0];
-			}
-			List<PhotonPlayer> list = new List<PhotonPlayer>(remotePlayers);
-			list.Sort((a, b) => a.ID.CompareTo(b.ID));
-			return list.ToArray();
-		}
-	}
-
 	// ---- host side: remote players as plain entries ----
 
-	/// <summary>Host: a remote player joins the local client's room (sends OnPhotonPlayerConnected).
-	/// asMaster makes it the master client (sends OnMasterClientSwitched); no code runs for it.</summary>
+	/// <summary>Host: a remote player joins the local client's room. asMaster makes it the master
+	/// client (sends OnMasterClientSwitched); no code runs for it.</summary>
 	public static PhotonPlayer AddRemotePlayer(string nickName, bool asMaster = false) {
 		if (currentRoom == null) {
 			throw new InvalidOperationException("AddRemotePlayer: the local client is not in a room.");
 		}
 		PhotonPlayer p = new PhotonPlayer(false, ++lastActorNr, nickName);
 		remotePlayers.Add(p);
-		SendMonoMessage("OnPhotonPlayerConnected", p);
 		if (asMaster) {
 			masterId = p.ID;
 			SendMonoMessage("OnMasterClientSwitched", p);
@@ -244,7 +184,7 @@ public static class PhotonNetwork {
 	}
 
 	/// <summary>Host: a remote player leaves. If it was master, the lowest actor number left (the local
-	/// player) becomes master and OnMasterClientSwitched is sent; then OnPhotonPlayerDisconnected.</summary>
+	/// player) becomes master and OnMasterClientSwitched is sent.</summary>
 	public static void RemoveRemotePlayer(PhotonPlayer remote) {
 		if (remote == null || !remotePlayers.Contains(remote)) {
 			throw new ArgumentException("RemoveRemotePlayer: not a remote player in this room: " + remote);
@@ -255,7 +195,6 @@ public static class PhotonNetwork {
 			masterId = playerList[0].ID;
 			SendMonoMessage("OnMasterClientSwitched", masterClient);
 		}
-		SendMonoMessage("OnPhotonPlayerDisconnected", remote);
 	}
 
 	// ---- rooms ----
@@ -268,90 +207,21 @@ public static class PhotonNetwork {
 		get { return currentRoom != null; }
 	}
 
-	public static bool CreateRoom(string roomName) {
-		return CreateRoom(roomName, null, null, null);
-	}
-
-	public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby) {
-		return CreateRoom(roomName, roomOptions, typedLobby, null);
-	}
-
 	/// <summary>Makes the local player (actor 1) the master of a new room with the options' custom
-	/// properties; sends OnCreatedRoom then OnJoinedRoom. A null or empty name gets a unique one.</summary>
-	public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby, string[] expectedUsers) {
-		if (!CanUseMasterOperation("CreateRoom")) {
-			return false;
-		}
-		EnterNewRoom(roomName, roomOptions, typedLobby);
-		return true;
-	}
-
-	/// <summary>No room of that name can exist without another client, so this creates it.</summary>
-	public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby) {
-		return JoinOrCreateRoom(roomName, roomOptions, typedLobby, null);
-	}
-
-	public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby, string[] expectedUsers) {
-		if (!CanUseMasterOperation("JoinOrCreateRoom")) {
-			return false;
-		}
-		if (string.IsNullOrEmpty(roomName)) {
-			Debug.LogError("JoinOrCreateRoom failed. A roomname is required. If you don't know one, how will you join?");
-			return false;
-		}
-		EnterNewRoom(roomName, roomOptions, typedLobby);
-		return true;
-	}
-
-	public static bool JoinRandomRoom() {
-		return JoinRandomRoom(null, 0);
-	}
-
-	/// <summary>No other room exists: sends OnPhotonRandomJoinFailed (32760, "No match found").</summary>
-	public static bool JoinRandomRoom(Hashtable expectedCustomRoomProperties, byte expectedMaxPlayers) {
-		if (!CanUseMasterOperation("JoinRandomRoom")) {
-			return false;
-		}
-		SendMonoMessage("OnPhotonRandomJoinFailed", new object[] { (short)32760, "No match found" });
-		return true;
-	}
-
-	/// <summary>Leaves the room (destroying the objects PhotonNetwork instantiated), sends OnLeftRoom,
-	/// then returns to the master server (OnJoinedLobby / OnConnectedToMaster).</summary>
-	public static bool LeaveRoom() {
-		if (currentRoom == null) {
-			Debug.LogWarning("PhotonNetwork.room is null. You don't have to call LeaveRoom() when you're not in one.");
-			return false;
-		}
-		LeftRoomCleanup();
-		SendMonoMessage("OnLeftRoom");
-		ReachMaster();
-		return true;
-	}
-
-	static bool CanUseMasterOperation(string operation) {
+	/// properties; sends OnJoinedRoom.</summary>
+	public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby) {
 		if (!isConnected || currentRoom != null) {
-			Debug.LogError(operation + " failed. Client is not on Master Server or not yet ready to call operations. Wait for callback: OnJoinedLobby or OnConnectedToMaster.");
+			Debug.LogError("CreateRoom failed. Client is not on Master Server or not yet ready to call operations. Wait for callback: OnJoinedLobby or OnConnectedToMaster.");
 			return false;
-		}
-		return true;
-	}
-
-	static void EnterNewRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby) {
-		if (string.IsNullOrEmpty(roomName)) {
-			roomName = Guid.NewGuid().ToString();
 		}
 		inLobby = false;
-		if (typedLobby != null) {
-			lobby = typedLobby;
-		}
 		remotePlayers.Clear();
 		lastActorNr = 1;
-		localPlayer.SetID(1);
+		localPlayer.ID = 1;
 		masterId = 1;
-		currentRoom = new Room(roomName, roomOptions);
-		SendMonoMessage("OnCreatedRoom");
+		currentRoom = new Room(roomOptions);
 		SendMonoMessage("OnJoinedRoom");
+		return true;
 	}
 
 	static void LeftRoomCleanup() {
@@ -373,23 +243,19 @@ public static class PhotonNetwork {
 		currentRoom = null;
 		remotePlayers.Clear();
 		masterId = 0;
-		localPlayer.SetID(-1);
+		localPlayer.ID = -1;
 	}
 
 	// ---- instantiation ----
 
-	public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group) {
-		return Instantiate(prefabName, position, rotation, group, null);
-	}
-
 	/// <summary>Copies the prefab Resources.Load finds under prefabName; each of its PhotonViews gets a
 	/// new view id owned by the local player before the copy wakes.</summary>
-	public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data) {
+	public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group) {
 		if (!isConnected || currentRoom == null) {
 			Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Client should be in a room. Current connectionStateDetailed: " + connectionStateDetailed);
 			return null;
 		}
-		return DoInstantiate(prefabName, position, rotation, group, data, localPlayer.ID);
+		return DoInstantiate(prefabName, position, rotation, localPlayer.ID);
 	}
 
 	/// <summary>As Instantiate, but the views belong to the room (the master controls them); only the
@@ -403,10 +269,10 @@ public static class PhotonNetwork {
 			Debug.LogError("Failed to InstantiateSceneObject prefab: " + prefabName + ". Client is not the MasterClient in this room.");
 			return null;
 		}
-		return DoInstantiate(prefabName, position, rotation, group, data, 0);
+		return DoInstantiate(prefabName, position, rotation, 0);
 	}
 
-	static GameObject DoInstantiate(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data, int ownerId) {
+	static GameObject DoInstantiate(string prefabName, Vector3 position, Quaternion rotation, int ownerId) {
 		GameObject prefab = Resources.Load<GameObject>(prefabName);
 		if (prefab == null) {
 			Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Verify the Prefab is in a Resources folder (and not in a subfolder)");
@@ -425,36 +291,24 @@ public static class PhotonNetwork {
 		// see them from Awake on; the prefab gets its own values back afterwards.
 		int[] savedIds = new int[prefabViews.Length];
 		int[] savedOwners = new int[prefabViews.Length];
-		byte[] savedGroups = new byte[prefabViews.Length];
-		int[] savedInstIds = new int[prefabViews.Length];
 		bool[] savedRuntime = new bool[prefabViews.Length];
-		object[][] savedData = new object[prefabViews.Length][];
 		for (int i = 0; i < prefabViews.Length; i++) {
 			PhotonView v = prefabViews[i];
-			savedIds[i] = v.RawViewID;
+			savedIds[i] = v.viewID;
 			savedOwners[i] = v.ownerId;
-			savedGroups[i] = v.group;
-			savedInstIds[i] = v.instantiationId;
 			savedRuntime[i] = v.isRuntimeInstantiated;
-			savedData[i] = v.instantiationData;
-			v.RawViewID = ids[i];
+			v.viewID = ids[i];
 			v.ownerId = ownerId;
-			v.group = group;
-			v.instantiationId = ids[0];
 			v.isRuntimeInstantiated = true;
-			v.instantiationData = data;
 		}
 		try {
 			return UnityEngine.Object.Instantiate<GameObject>(prefab, position, rotation);
 		} finally {
 			for (int i = 0; i < prefabViews.Length; i++) {
 				PhotonView v = prefabViews[i];
-				v.RawViewID = savedIds[i];
+				v.viewID = savedIds[i];
 				v.ownerId = savedOwners[i];
-				v.group = savedGroups[i];
-				v.instantiationId = savedInstIds[i];
 				v.isRuntimeInstantiated = savedRuntime[i];
-				v.instantiationData = savedData[i];
 			}
 		}
 	}
@@ -546,7 +400,7 @@ public static class PhotonNetwork {
 
 	// ---- RPCs ----
 
-	internal static void RPC(PhotonView view, string methodName, PhotonTargets target, PhotonPlayer targetPlayer, object[] parameters) {
+	internal static void RPC(PhotonView view, string methodName, PhotonTargets target, object[] parameters) {
 		if (!isConnected) {
 			Debug.LogError("Could not execute RPC " + methodName + ". Cannot send messages when not connected. Either connect to Photon OR use offline mode!");
 			return;
@@ -556,23 +410,19 @@ public static class PhotonNetwork {
 			return;
 		}
 		bool here;
-		if (targetPlayer != null) {
-			here = targetPlayer.IsLocal;
-		} else {
-			switch (target) {
-				case PhotonTargets.All:
-				case PhotonTargets.AllBuffered:
-				case PhotonTargets.AllViaServer:
-				case PhotonTargets.AllBufferedViaServer:
-					here = true;
-					break;
-				case PhotonTargets.MasterClient:
-					here = isMasterClient;
-					break;
-				default:
-					here = false;
-					break;
-			}
+		switch (target) {
+			case PhotonTargets.All:
+			case PhotonTargets.AllBuffered:
+			case PhotonTargets.AllViaServer:
+			case PhotonTargets.AllBufferedViaServer:
+				here = true;
+				break;
+			case PhotonTargets.MasterClient:
+				here = isMasterClient;
+				break;
+			default:
+				here = false;
+				break;
 		}
 		if (here) {
 			ExecuteRpc(view, methodName, parameters ?? new object[0]);
@@ -580,7 +430,7 @@ public static class PhotonNetwork {
 	}
 
 	static void ExecuteRpc(PhotonView view, string methodName, object[] args) {
-		PhotonMessageInfo info = new PhotonMessageInfo(localPlayer, ServerTimestamp, view);
+		PhotonMessageInfo info = new PhotonMessageInfo();
 		int receivers = 0;
 		foreach (UnityEngine.MonoBehaviour mb in view.gameObject.GetComponents<UnityEngine.MonoBehaviour>()) {
 			if (mb == null) {

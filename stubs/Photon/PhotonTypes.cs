@@ -43,12 +43,6 @@ public enum CustomAuthenticationType : byte {
 	None = byte.MaxValue
 }
 
-public enum LobbyType : byte {
-	Default = 0,
-	SqlLobby = 2,
-	AsyncRandomLobby = 3
-}
-
 /// <summary>Marks a method that PhotonView.RPC may call by name.</summary>
 [AttributeUsage(AttributeTargets.Method)]
 public class PunRPC : Attribute {
@@ -56,26 +50,14 @@ public class PunRPC : Attribute {
 
 /// <summary>Custom authentication sent with a connect; the stand-in only keeps it.</summary>
 public class AuthenticationValues {
-	public CustomAuthenticationType AuthType { get; set; }
+	public CustomAuthenticationType AuthType { get; set; } = CustomAuthenticationType.None;
 	/// <summary>"key=value" pairs joined with '&' (escaped as URI data, as PUN does).</summary>
 	public string AuthGetParameters { get; set; }
 	public string UserId { get; set; }
 
-	public AuthenticationValues() {
-		AuthType = CustomAuthenticationType.None;
-	}
-
-	public AuthenticationValues(string userId) : this() {
-		UserId = userId;
-	}
-
 	public virtual void AddAuthParameter(string key, string value) {
 		string ampersand = string.IsNullOrEmpty(AuthGetParameters) ? "" : "&";
 		AuthGetParameters = AuthGetParameters + ampersand + Uri.EscapeDataString(key) + "=" + Uri.EscapeDataString(value);
-	}
-
-	public override string ToString() {
-		return "AuthenticationValues UserId: " + UserId + ", GetParameters: " + AuthGetParameters;
 	}
 }
 
@@ -84,63 +66,21 @@ public class ServerSettings {
 	public string AppID = "";
 	/// <summary>Region that ConnectUsingSettings uses when no region was chosen before.</summary>
 	public CloudRegionCode PreferredRegion = CloudRegionCode.eu;
-
-	public override string ToString() {
-		return "ServerSettings: AppID " + AppID + " PreferredRegion " + PreferredRegion;
-	}
 }
 
 /// <summary>Settings of a room to create.</summary>
 public class RoomOptions {
-	public bool IsVisible = true;
-	public bool IsOpen = true;
 	public byte MaxPlayers;
 	public Hashtable CustomRoomProperties;
-	public string[] CustomRoomPropertiesForLobby = new string[0];
 }
 
 /// <summary>A lobby; rooms are listed per lobby.</summary>
 public class TypedLobby {
-	public string Name;
-	public LobbyType Type;
-
 	public static readonly TypedLobby Default = new TypedLobby();
-
-	public TypedLobby() {
-		Name = string.Empty;
-		Type = LobbyType.Default;
-	}
-
-	public TypedLobby(string name, LobbyType type) {
-		Name = name;
-		Type = type;
-	}
-
-	public override string ToString() {
-		return "lobby '" + Name + "'[" + Type + "]";
-	}
 }
 
-/// <summary>Who sent an RPC or a stream update, and when.</summary>
+/// <summary>Who sent an RPC or a stream update, and when (the game's scripts read nothing of it).</summary>
 public struct PhotonMessageInfo {
-	readonly int timeInt;
-	public readonly PhotonPlayer sender;
-	public readonly PhotonView photonView;
-
-	public PhotonMessageInfo(PhotonPlayer player, int timestamp, PhotonView view) {
-		sender = player;
-		timeInt = timestamp;
-		photonView = view;
-	}
-
-	/// <summary>Server time in seconds when the message was sent.</summary>
-	public double timestamp {
-		get { return ((double)(uint)timeInt) / 1000.0; }
-	}
-
-	public override string ToString() {
-		return "[PhotonMessageInfo: Sender='" + sender + "' Senttime=" + timestamp + "]";
-	}
 }
 
 /// <summary>The values a PhotonView's observed script writes or reads: a plain queue.</summary>
@@ -161,11 +101,6 @@ public class PhotonStream {
 		get { return write; }
 	}
 
-	public bool isReading {
-		get { return !write; }
-	}
-
-
 	public void SendNext(object obj) {
 		if (!write) {
 			Debug.LogError("Error: you cannot write/send to this stream as it's a read stream.");
@@ -180,11 +115,6 @@ public class PhotonStream {
 			return null;
 		}
 		return data.Count > 0 ? data.Dequeue() : null;
-	}
-
-	/// <summary>What a writing stream holds (for the host to read it back).</summary>
-	public object[] ToArray() {
-		return data.ToArray();
 	}
 }
 

@@ -5,13 +5,9 @@ using System;
 namespace Playtomic {
 	public class PResponse {
 		public bool success;
-		public int errorcode;
-		public string errormessage;
 
-		public PResponse(bool success, int errorcode = 0, string errormessage = null) {
+		public PResponse(bool success) {
 			this.success = success;
-			this.errorcode = errorcode;
-			this.errormessage = errormessage;
 		}
 	}
 

@@ -4,29 +4,17 @@ using System;
 using System.Collections.Generic;
 
 public class State {
-	readonly Action enter;
-	readonly Action update;
-	readonly Action exit;
-
+	// The game's states pass no actions (null, null, null); they override the steps instead.
 	public State(Action enter, Action update, Action exit) {
-		this.enter = enter;
-		this.update = update;
-		this.exit = exit;
 	}
 
 	protected virtual void Enter() {
-		if (enter != null)
-			enter();
 	}
 
 	protected virtual void Update() {
-		if (update != null)
-			update();
 	}
 
 	protected virtual void Exit() {
-		if (exit != null)
-			exit();
 	}
 
 	// The machine's way in to the protected steps (subclasses override those).

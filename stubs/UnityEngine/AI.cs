@@ -4,8 +4,6 @@ namespace UnityEngine.AI {
 
 	public struct NavMeshHit {
 		public Vector3 position;
-		public bool hit;
-		public float distance;
 	}
 
 	public static class NavMesh {
@@ -18,12 +16,9 @@ namespace UnityEngine.AI {
 			float d = System.Math.Abs(sourcePosition.y);
 			if (float.IsNaN(d) || d > maxDistance) {
 				hit.position = new Vector3(float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity);
-				hit.distance = float.PositiveInfinity;
 				return false;
 			}
 			hit.position = new Vector3(sourcePosition.x, 0f, sourcePosition.z);
-			hit.distance = d;
-			hit.hit = true;
 			return true;
 		}
 	}
@@ -34,24 +29,18 @@ namespace UnityEngine.AI {
 	public class NavMeshAgent : Behaviour {
 		public float speed = 3.5f;
 		public float angularSpeed = 120f;
-		public float acceleration = 8f;
 		public float stoppingDistance;
 		public bool isStopped;
-		public bool updateRotation = true;
 		public bool hasPath;
 		Vector3 target;
-		Vector3 walking;
 
 		public Vector3 destination {
 			get { return hasPath ? target : transform.position; }
-			set { SetDestination(value); }
 		}
 
 		public bool pathPending { get { return false; } }
 
 		public bool isOnNavMesh { get { return isActiveAndEnabled; } }
-
-		public Vector3 velocity { get { return walking; } }
 
 		/// <summary>Where the agent is heading: the destination at the agent's own height.</summary>
 		public Vector3 steeringTarget {
@@ -79,19 +68,7 @@ namespace UnityEngine.AI {
 			return true;
 		}
 
-		public void ResetPath() {
-			hasPath = false;
-			walking = Vector3.zero;
-		}
-
-		public bool Warp(Vector3 newPosition) {
-			transform.position = newPosition;
-			ResetPath();
-			return true;
-		}
-
 		void Update() {
-			walking = Vector3.zero;
 			if (!hasPath || isStopped) return;
 			Vector3 p = transform.position;
 			float dx = target.x - p.x, dz = target.z - p.z;
@@ -102,8 +79,7 @@ namespace UnityEngine.AI {
 			float ux = dx / left, uz = dz / left;
 			if (step > left) step = left;
 			transform.position = new Vector3(p.x + ux * step, p.y, p.z + uz * step);
-			walking = new Vector3(ux * speed, 0f, uz * speed);
-			if (updateRotation) transform.rotation = Quaternion.LookRotation(new Vector3(ux, 0f, uz));
+			transform.rotation = Quaternion.LookRotation(new Vector3(ux, 0f, uz));
 		}
 
 		static float Flat(float dx, float dz) { return (float)System.Math.Sqrt(dx * dx + dz * dz); }

@@ -16,14 +16,12 @@ namespace UnityEngine {
 	public class Object {
 		static int s_NextId;
 		readonly int m_InstanceId;
-		string m_Name = "";
 		internal bool destroyed;
 		internal bool destroyQueued;
 
 		public Object() { m_InstanceId = ++s_NextId; }
 
-		public virtual string name { get { return m_Name; } set { m_Name = value; } }
-		public int GetInstanceID() { return m_InstanceId; }
+		public virtual string name { get; set; } = "";
 
 		public static bool operator ==(Object x, Object y) {
 			bool xNull = x is null || x.destroyed, yNull = y is null || y.destroyed;
@@ -45,7 +43,6 @@ namespace UnityEngine {
 			else EngineLoop.DestroyLater(obj, t);
 		}
 		public static void DestroyImmediate(Object obj) { EngineLoop.DestroyNow(obj); }
-		public static void DontDestroyOnLoad(Object target) { }
 
 		public static Object Instantiate(Object original) {
 			return Cloner.Clone(original, null, true, false, Vector3.zero, Quaternion.identity);
@@ -53,25 +50,13 @@ namespace UnityEngine {
 		public static Object Instantiate(Object original, Transform parent) {
 			return Cloner.Clone(original, parent, false, false, Vector3.zero, Quaternion.identity);
 		}
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) {
-			return Cloner.Clone(original, parent, instantiateInWorldSpace, false, Vector3.zero, Quaternion.identity);
-		}
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
 			return Cloner.Clone(original, null, true, true, position, rotation);
 		}
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) {
-			return Cloner.Clone(original, parent, true, true, position, rotation);
-		}
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object {
-			return (T)Instantiate((Object)original, parent, worldPositionStays);
-		}
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object {
 			return (T)Instantiate((Object)original, position, rotation);
-		}
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object {
-			return (T)Instantiate((Object)original, position, rotation, parent);
 		}
 
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
@@ -95,12 +80,8 @@ namespace UnityEngine {
 		// Activation messages sent (active in the scene hierarchy as far as the components know).
 		internal bool live;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, true) {
 			EngineLoop.UpdateActive(this);
-		}
-		public GameObject(string name, params Type[] components) : this(name) {
-			foreach (Type t in components) AddComponent(t);
 		}
 		internal GameObject(string name, bool raw) {
 			this.name = name;
@@ -148,9 +129,7 @@ namespace UnityEngine {
 			foreach (Component c in components) if (type.IsInstanceOfType(c)) return c;
 			return null;
 		}
-		public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
 		public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
-		public Component[] GetComponents(Type type) { return components.Where(type.IsInstanceOfType).ToArray(); }
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive) {
 			foreach (GameObject g in Subtree(includeInactive)) {
@@ -158,13 +137,6 @@ namespace UnityEngine {
 				if (found != null) return found;
 			}
 			return default(T);
-		}
-		public Component GetComponentInChildren(Type type) {
-			foreach (GameObject g in Subtree(false)) {
-				Component found = g.GetComponent(type);
-				if (!(found is null)) return found;
-			}
-			return null;
 		}
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) {
@@ -178,12 +150,6 @@ namespace UnityEngine {
 			}
 			return default(T);
 		}
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) {
-			List<T> found = new List<T>();
-			for (Transform t = m_Transform; t != null; t = t.m_Parent)
-				if (includeInactive || t.m_GameObject.activeInHierarchy) found.AddRange(t.m_GameObject.components.OfType<T>());
-			return found.ToArray();
-		}
 		// Depth first, this object first; inactive branches left out unless asked for.
 		internal IEnumerable<GameObject> Subtree(bool includeInactive) {
 			if (!includeInactive && !activeInHierarchy) yield break;
@@ -193,18 +159,13 @@ namespace UnityEngine {
 		}
 
 		public void SendMessage(string methodName) { SendMessage(methodName, null, false, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, true, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { SendMessage(methodName, value, true, options); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, false, options); }
 		void SendMessage(string methodName, object value, bool hasValue, SendMessageOptions options) {
 			bool received = EngineLoop.SendTo(this, methodName, value, hasValue, true);
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-		public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, false, SendMessageOptions.RequireReceiver); }
-		public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, true, SendMessageOptions.RequireReceiver); }
 		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { SendMessageUpwards(methodName, value, true, options); }
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, false, options); }
 		void SendMessageUpwards(string methodName, object value, bool hasValue, SendMessageOptions options) {
 			bool received = false;
 			for (Transform t = m_Transform; t != null; t = t.m_Parent)
@@ -212,8 +173,6 @@ namespace UnityEngine {
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
 		}
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, false, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, true, SendMessageOptions.RequireReceiver); }
 		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { BroadcastMessage(methodName, parameter, true, options); }
 		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, false, options); }
 		void BroadcastMessage(string methodName, object value, bool hasValue, SendMessageOptions options) {
@@ -239,7 +198,6 @@ namespace UnityEngine {
 			return EngineLoop.SceneObjects().FirstOrDefault(g => g.name == name);
 		}
 		public static GameObject FindGameObjectWithTag(string tag) { return EngineLoop.SceneObjects().FirstOrDefault(g => g.m_Tag == tag); }
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 		public static GameObject[] FindGameObjectsWithTag(string tag) { return EngineLoop.SceneObjects().Where(g => g.m_Tag == tag).ToArray(); }
 	}
 
@@ -253,32 +211,17 @@ namespace UnityEngine {
 			get { return m_GameObject != null ? m_GameObject.name : base.name; }
 			set { if (m_GameObject != null) m_GameObject.name = value; else base.name = value; }
 		}
-		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
+		public string tag { get { return m_GameObject.tag; } }
 		public bool CompareTag(string tag) { return m_GameObject.CompareTag(tag); }
 
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-		public bool TryGetComponent<T>(out T component) { return m_GameObject.TryGetComponent(out component); }
 		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
-		public Component[] GetComponents(Type type) { return m_GameObject.GetComponents(type); }
 		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
-		public Component GetComponentInChildren(Type type) { return m_GameObject.GetComponentInChildren(type); }
-		public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(false); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInParent<T>(includeInactive); }
 
 		public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { m_GameObject.SendMessage(methodName, value, options); }
-		public void SendMessage(string methodName, SendMessageOptions options) { m_GameObject.SendMessage(methodName, options); }
-		public void SendMessageUpwards(string methodName) { m_GameObject.SendMessageUpwards(methodName); }
-		public void SendMessageUpwards(string methodName, object value) { m_GameObject.SendMessageUpwards(methodName, value); }
 		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { m_GameObject.SendMessageUpwards(methodName, value, options); }
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) { m_GameObject.SendMessageUpwards(methodName, options); }
-		public void BroadcastMessage(string methodName) { m_GameObject.BroadcastMessage(methodName); }
-		public void BroadcastMessage(string methodName, object parameter) { m_GameObject.BroadcastMessage(methodName, parameter); }
 		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { m_GameObject.BroadcastMessage(methodName, parameter, options); }
 		public void BroadcastMessage(string methodName, SendMessageOptions options) { m_GameObject.BroadcastMessage(methodName, options); }
 	}
@@ -298,42 +241,14 @@ namespace UnityEngine {
 	}
 
 	public class MonoBehaviour : Behaviour {
-		bool m_UseGUILayout = true;
+		public bool useGUILayout { get; set; } = true;
 
-		public bool useGUILayout { get { return m_UseGUILayout; } set { m_UseGUILayout = value; } }
-
-		public Coroutine StartCoroutine(IEnumerator routine) { return EngineLoop.StartRoutine(this, routine, null); }
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null, false); }
-		public Coroutine StartCoroutine(string methodName, object value) { return StartCoroutine(methodName, value, true); }
-		Coroutine StartCoroutine(string methodName, object value, bool hasValue) {
-			MethodInfo m = EngineLoop.Methods(GetType(), methodName).FirstOrDefault(x => typeof(IEnumerator).IsAssignableFrom(x.ReturnType));
-			if (m == null) {
-				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-				return null;
-			}
-			object[] args = m.GetParameters().Length == 0 ? null : new[] { hasValue ? value : null };
-			IEnumerator routine = (IEnumerator)EngineLoop.Call(this, m, args);
-			return routine == null ? null : EngineLoop.StartRoutine(this, routine, methodName);
-		}
-		public void StopCoroutine(Coroutine routine) {
-			if (routine != null && routine.owner == this) EngineLoop.StopRoutine(routine);
-		}
+		public Coroutine StartCoroutine(IEnumerator routine) { return EngineLoop.StartRoutine(this, routine); }
 		public void StopCoroutine(IEnumerator routine) {
 			foreach (Coroutine c in EngineLoop.coroutines.Where(c => c.owner == this && c.root == routine).ToList()) EngineLoop.StopRoutine(c);
 		}
-		public void StopCoroutine(string methodName) {
-			foreach (Coroutine c in EngineLoop.coroutines.Where(c => c.owner == this && c.methodName == methodName).ToList()) EngineLoop.StopRoutine(c);
-		}
-		public void StopAllCoroutines() { EngineLoop.StopRoutines(this); }
 
 		public void Invoke(string methodName, float time) { EngineLoop.AddInvoke(this, methodName, time, -1); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineLoop.AddInvoke(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { EngineLoop.CancelInvokes(this, null); }
-		public void CancelInvoke(string methodName) { EngineLoop.CancelInvokes(this, methodName); }
-		public bool IsInvoking() { return EngineLoop.HasInvokes(this, null); }
-		public bool IsInvoking(string methodName) { return EngineLoop.HasInvokes(this, methodName); }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class Transform : Component, IEnumerable {
@@ -345,9 +260,8 @@ namespace UnityEngine {
 
 		internal Transform() { }
 
-		public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
-		public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = Quaternion.Normalize(value); } }
-		public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
+		public Vector3 localPosition { set { m_LocalPosition = value; } }
+		public Vector3 localScale { get { return m_LocalScale; } }
 		public Vector3 position {
 			get { return m_Parent == null ? m_LocalPosition : m_Parent.TransformPoint(m_LocalPosition); }
 			set { m_LocalPosition = m_Parent == null ? value : m_Parent.InverseTransformPoint(value); }
@@ -359,13 +273,11 @@ namespace UnityEngine {
 		public Vector3 lossyScale {
 			get { return m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); }
 		}
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
 		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
-		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
+		public Vector3 up { get { return rotation * Vector3.up; } }
 
-		public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
+		public Transform parent { get { return m_Parent; } }
 		public Transform root {
 			get {
 				Transform t = this;
@@ -410,62 +322,23 @@ namespace UnityEngine {
 			for (Transform t = this; t != null; t = t.m_Parent) if (ReferenceEquals(t, parent)) return true;
 			return false;
 		}
-		public int GetSiblingIndex() { return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this); }
-		public void SetSiblingIndex(int index) {
-			if (m_Parent == null) return;
-			EngineLoop.RemoveRef(m_Parent.m_Children, this);
-			m_Parent.m_Children.Insert(Math.Max(0, Math.Min(index, m_Parent.m_Children.Count)), this);
-		}
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
 		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
 		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp) {
 			Vector3 d = worldPosition - position;
 			if (d.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(d, worldUp);
-		}
-		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-		public void Translate(Vector3 translation, Space relativeTo) {
-			position += relativeTo == Space.World ? translation : TransformDirection(translation);
-		}
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-		public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
-		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
-		public void Rotate(Vector3 eulers, Space relativeTo) {
-			Quaternion q = Quaternion.Euler(eulers);
-			if (relativeTo == Space.Self) localRotation = m_LocalRotation * q;
-			else rotation = q * rotation;
-		}
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
-		public void Rotate(float x, float y, float z, Space relativeTo) { Rotate(new Vector3(x, y, z), relativeTo); }
-		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
-		public void Rotate(Vector3 axis, float angle, Space relativeTo) {
-			if (relativeTo == Space.Self) localRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
-			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-		}
-		public void RotateAround(Vector3 point, Vector3 axis, float angle) {
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
 		}
 
 		public Vector3 TransformPoint(Vector3 p) {
 			Vector3 local = m_LocalPosition + m_LocalRotation * Vector3.Scale(m_LocalScale, p);
 			return m_Parent == null ? local : m_Parent.TransformPoint(local);
 		}
-		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 		public Vector3 InverseTransformPoint(Vector3 p) {
 			Vector3 q = m_Parent == null ? p : m_Parent.InverseTransformPoint(p);
 			Vector3 v = Quaternion.Inverse(m_LocalRotation) * (q - m_LocalPosition);
 			return new Vector3(Div(v.x, m_LocalScale.x), Div(v.y, m_LocalScale.y), Div(v.z, m_LocalScale.z));
 		}
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 TransformDirection(float x, float y, float z) { return rotation * new Vector3(x, y, z); }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-		public Vector3 TransformVector(Vector3 v) { return TransformPoint(v) - TransformPoint(Vector3.zero); }
-		public Vector3 InverseTransformVector(Vector3 v) { return InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero); }
 	}
 
 	public class YieldInstruction { }
@@ -473,7 +346,6 @@ namespace UnityEngine {
 	public sealed class Coroutine : YieldInstruction {
 		internal MonoBehaviour owner;
 		internal IEnumerator root;
-		internal string methodName;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal bool done;
 		internal EngineLoop.Wait wait;
@@ -517,32 +389,15 @@ namespace UnityEngine {
 		public override void Reset() { m_WaitUntil = -1; }
 	}
 
-	public sealed class WaitUntil : CustomYieldInstruction {
-		readonly Func<bool> m_Predicate;
-		public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-		public override bool keepWaiting { get { return !m_Predicate(); } }
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction {
-		readonly Func<bool> m_Predicate;
-		public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-		public override bool keepWaiting { get { return m_Predicate(); } }
-	}
-
 	public static class Time {
 		internal static double s_Time, s_Unscaled;
-		internal static float s_Delta = 0.02f, s_UnscaledDelta = 0.02f, s_TimeScale = 1f, s_Fixed = 0.02f;
+		internal static float s_Delta = 0.02f, s_TimeScale = 1f, s_Fixed = 0.02f;
 		internal static int s_Frame;
 
 		public static float time { get { return (float)s_Time; } }
-		public static float timeSinceLevelLoad { get { return (float)s_Time; } }
 		public static float deltaTime { get { return s_Delta; } }
-		public static float smoothDeltaTime { get { return s_Delta; } }
 		public static float unscaledTime { get { return (float)s_Unscaled; } }
-		public static float unscaledDeltaTime { get { return s_UnscaledDelta; } }
-		public static float realtimeSinceStartup { get { return (float)s_Unscaled; } }
-		public static float fixedDeltaTime { get { return s_Fixed; } set { s_Fixed = Math.Max(0.0001f, value); } }
-		public static float timeScale { get { return s_TimeScale; } set { s_TimeScale = Math.Max(0f, value); } }
+		public static float timeScale { get { return s_TimeScale; } }
 		public static int frameCount { get { return s_Frame; } }
 	}
 
@@ -584,7 +439,6 @@ namespace UnityEngine {
 
 		public static void Step() {
 			Time.s_Frame++;
-			Time.s_UnscaledDelta = FrameTime;
 			Time.s_Delta = FrameTime * Time.s_TimeScale;
 			try {
 				s_Phase = Phase.Early;
@@ -640,7 +494,7 @@ namespace UnityEngine {
 			Time.s_Frame = 0;
 			Time.s_TimeScale = 1f;
 			Time.s_Fixed = 0.02f;
-			Time.s_Delta = Time.s_UnscaledDelta = FrameTime;
+			Time.s_Delta = FrameTime;
 			Resetting?.Invoke();
 		}
 
@@ -895,7 +749,7 @@ namespace UnityEngine {
 
 		// ---- coroutines ----
 
-		internal static Coroutine StartRoutine(MonoBehaviour owner, IEnumerator routine, string methodName) {
+		internal static Coroutine StartRoutine(MonoBehaviour owner, IEnumerator routine) {
 			if (routine == null) {
 				Debug.LogError("StartCoroutine: routine is null");
 				return null;
@@ -904,7 +758,7 @@ namespace UnityEngine {
 				Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			Coroutine co = new Coroutine { owner = owner, root = routine, methodName = methodName };
+			Coroutine co = new Coroutine { owner = owner, root = routine };
 			co.stack.Push(routine);
 			coroutines.Add(co);
 			Advance(co);
@@ -990,12 +844,6 @@ namespace UnityEngine {
 		internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat) {
 			s_Timers.Add(new Timer { due = Time.s_Time + Math.Max(0f, time), repeat = repeat, owner = owner, method = method });
 		}
-		internal static void CancelInvokes(MonoBehaviour owner, string method) {
-			s_Timers.RemoveAll(t => ReferenceEquals(t.owner, owner) && (method == null || t.method == method));
-		}
-		internal static bool HasInvokes(MonoBehaviour owner, string method) {
-			return s_Timers.Any(t => ReferenceEquals(t.owner, owner) && (method == null || t.method == method));
-		}
 
 		// ---- messages by name ----
 
@@ -1051,7 +899,7 @@ namespace UnityEngine {
 
 		// Invokes a message receiver; an IEnumerator it returns runs as a coroutine of its MonoBehaviour.
 		static void Receive(Component c, MethodInfo m, object[] args) {
-			if (Call(c, m, args) is IEnumerator routine && c is MonoBehaviour mb) StartRoutine(mb, routine, null);
+			if (Call(c, m, args) is IEnumerator routine && c is MonoBehaviour mb) StartRoutine(mb, routine);
 		}
 
 		internal static void LogException(Exception e) {

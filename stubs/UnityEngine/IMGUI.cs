@@ -17,86 +17,15 @@ namespace UnityEngine {
 		LowerRight = 8
 	}
 
-	public enum FontStyle {
-		Normal = 0,
-		Bold = 1,
-		Italic = 2,
-		BoldAndItalic = 3
-	}
-
 	[Serializable]
 	public class GUIStyleState {
-		[SerializeField] Color m_TextColor = new Color(0f, 0f, 0f, 1f);
-		[SerializeField] Texture2D m_Background;
-
-		public GUIStyleState() {
-		}
-
-		public GUIStyleState(GUIStyleState other) {
-			m_TextColor = other.m_TextColor;
-			m_Background = other.m_Background;
-		}
-
-		public Color textColor {
-			get { return m_TextColor; }
-			set { m_TextColor = value; }
-		}
-
-		public Texture2D background {
-			get { return m_Background; }
-			set { m_Background = value; }
-		}
+		public Color textColor { get; set; } = new Color(0f, 0f, 0f, 1f);
+		public Texture2D background { get; set; }
 	}
 
 	[Serializable]
 	public class GUIStyle {
-		[SerializeField] string m_Name = "";
-		[SerializeField] GUIStyleState m_Normal = new GUIStyleState();
-		[SerializeField] GUIStyleState m_Hover = new GUIStyleState();
-		[SerializeField] GUIStyleState m_Active = new GUIStyleState();
-		[SerializeField] GUIStyleState m_Focused = new GUIStyleState();
-		[SerializeField] Font m_Font;
-		[SerializeField] int m_FontSize;
-		[SerializeField] FontStyle m_FontStyle;
-		[SerializeField] TextAnchor m_Alignment;
-		[SerializeField] RectOffset m_Padding = new RectOffset(0, 0, 0, 0);
-		[SerializeField] RectOffset m_Margin = new RectOffset(0, 0, 0, 0);
-		[SerializeField] RectOffset m_Border = new RectOffset(0, 0, 0, 0);
-		[SerializeField] bool m_WordWrap;
-		[SerializeField] bool m_RichText = true;
-		[SerializeField] float m_FixedWidth;
-		[SerializeField] float m_FixedHeight;
-
 		static GUIStyle s_None;
-
-		public GUIStyle() {
-		}
-
-		/// <summary>A copy of other (its states and offsets copied too).</summary>
-		public GUIStyle(GUIStyle other) {
-			if (other == null)
-				return;
-			m_Name = other.m_Name;
-			m_Normal = new GUIStyleState(other.m_Normal);
-			m_Hover = new GUIStyleState(other.m_Hover);
-			m_Active = new GUIStyleState(other.m_Active);
-			m_Focused = new GUIStyleState(other.m_Focused);
-			m_Font = other.m_Font;
-			m_FontSize = other.m_FontSize;
-			m_FontStyle = other.m_FontStyle;
-			m_Alignment = other.m_Alignment;
-			m_Padding = CopyOffset(other.m_Padding);
-			m_Margin = CopyOffset(other.m_Margin);
-			m_Border = CopyOffset(other.m_Border);
-			m_WordWrap = other.m_WordWrap;
-			m_RichText = other.m_RichText;
-			m_FixedWidth = other.m_FixedWidth;
-			m_FixedHeight = other.m_FixedHeight;
-		}
-
-		static RectOffset CopyOffset(RectOffset o) {
-			return o == null ? null : new RectOffset(o.left, o.right, o.top, o.bottom);
-		}
 
 		/// <summary>The shared empty style (draws nothing around its content).</summary>
 		public static GUIStyle none {
@@ -107,214 +36,38 @@ namespace UnityEngine {
 			}
 		}
 
-		public string name {
-			get { return m_Name; }
-			set { m_Name = value; }
-		}
-
-		public GUIStyleState normal {
-			get { return m_Normal; }
-			set { m_Normal = value; }
-		}
-
-		public GUIStyleState hover {
-			get { return m_Hover; }
-			set { m_Hover = value; }
-		}
-
-		public GUIStyleState active {
-			get { return m_Active; }
-			set { m_Active = value; }
-		}
-
-		public GUIStyleState focused {
-			get { return m_Focused; }
-			set { m_Focused = value; }
-		}
-
-		public Font font {
-			get { return m_Font; }
-			set { m_Font = value; }
-		}
-
-		public int fontSize {
-			get { return m_FontSize; }
-			set { m_FontSize = value; }
-		}
-
-		public FontStyle fontStyle {
-			get { return m_FontStyle; }
-			set { m_FontStyle = value; }
-		}
-
-		public TextAnchor alignment {
-			get { return m_Alignment; }
-			set { m_Alignment = value; }
-		}
-
-		public RectOffset padding {
-			get { return m_Padding; }
-			set { m_Padding = value; }
-		}
-
-		public RectOffset margin {
-			get { return m_Margin; }
-			set { m_Margin = value; }
-		}
-
-		public RectOffset border {
-			get { return m_Border; }
-			set { m_Border = value; }
-		}
-
-		public bool wordWrap {
-			get { return m_WordWrap; }
-			set { m_WordWrap = value; }
-		}
-
-		public bool richText {
-			get { return m_RichText; }
-			set { m_RichText = value; }
-		}
-
-		public float fixedWidth {
-			get { return m_FixedWidth; }
-			set { m_FixedWidth = value; }
-		}
-
-		public float fixedHeight {
-			get { return m_FixedHeight; }
-			set { m_FixedHeight = value; }
-		}
-
-		public override string ToString() {
-			return "GUIStyle '" + m_Name + "'";
-		}
+		public string name { get; set; } = "";
+		public GUIStyleState normal { get; set; } = new GUIStyleState();
+		public int fontSize { get; set; }
+		public TextAnchor alignment { get; set; }
+		public RectOffset padding { get; set; } = new RectOffset(0, 0, 0, 0);
 	}
 
 	[Serializable]
 	public class GUISettings {
-		[SerializeField] bool m_DoubleClickSelectsWord = true;
-		[SerializeField] bool m_TripleClickSelectsLine = true;
-		[SerializeField] Color m_CursorColor = new Color(1f, 1f, 1f, 1f);
-		[SerializeField] float m_CursorFlashSpeed = -1f;
-		[SerializeField] Color m_SelectionColor = new Color(0.5f, 0.5f, 1f, 1f);
-
-		public bool doubleClickSelectsWord {
-			get { return m_DoubleClickSelectsWord; }
-			set { m_DoubleClickSelectsWord = value; }
-		}
-
-		public bool tripleClickSelectsLine {
-			get { return m_TripleClickSelectsLine; }
-			set { m_TripleClickSelectsLine = value; }
-		}
-
-		public Color cursorColor {
-			get { return m_CursorColor; }
-			set { m_CursorColor = value; }
-		}
-
-		public float cursorFlashSpeed {
-			get { return m_CursorFlashSpeed; }
-			set { m_CursorFlashSpeed = value; }
-		}
-
-		public Color selectionColor {
-			get { return m_SelectionColor; }
-			set { m_SelectionColor = value; }
-		}
+		public bool doubleClickSelectsWord { get; set; } = true;
+		public Color cursorColor { get; set; } = new Color(1f, 1f, 1f, 1f);
+		public float cursorFlashSpeed { get; set; } = -1f;
+		public Color selectionColor { get; set; } = new Color(0.5f, 0.5f, 1f, 1f);
 	}
 
 	/// <summary>A set of styles (an asset in Unity). Every style of a new skin exists.</summary>
 	public class GUISkin : Object {
-		[SerializeField] Font m_Font;
-		[SerializeField] GUIStyle m_box = new GUIStyle { name = "box" };
-		[SerializeField] GUIStyle m_button = new GUIStyle { name = "button" };
-		[SerializeField] GUIStyle m_label = new GUIStyle { name = "label" };
-		[SerializeField] GUIStyle m_textField = new GUIStyle { name = "textfield" };
-		[SerializeField] GUIStyle m_textArea = new GUIStyle { name = "textarea" };
-		[SerializeField] GUIStyle m_toggle = new GUIStyle { name = "toggle" };
-		[SerializeField] GUIStyle m_window = new GUIStyle { name = "window" };
-		[SerializeField] GUIStyle m_ScrollView = new GUIStyle { name = "scrollview" };
-		[SerializeField] GUIStyle[] m_CustomStyles = new GUIStyle[0];
-		[SerializeField] GUISettings m_Settings = new GUISettings();
-
-		public Font font {
-			get { return m_Font; }
-			set { m_Font = value; }
-		}
-
-		public GUIStyle box {
-			get { return m_box; }
-			set { m_box = value; }
-		}
-
-		public GUIStyle button {
-			get { return m_button; }
-			set { m_button = value; }
-		}
-
-		public GUIStyle label {
-			get { return m_label; }
-			set { m_label = value; }
-		}
-
-		public GUIStyle textField {
-			get { return m_textField; }
-			set { m_textField = value; }
-		}
-
-		public GUIStyle textArea {
-			get { return m_textArea; }
-			set { m_textArea = value; }
-		}
-
-		public GUIStyle toggle {
-			get { return m_toggle; }
-			set { m_toggle = value; }
-		}
-
-		public GUIStyle window {
-			get { return m_window; }
-			set { m_window = value; }
-		}
-
-		public GUIStyle scrollView {
-			get { return m_ScrollView; }
-			set { m_ScrollView = value; }
-		}
-
-		public GUIStyle[] customStyles {
-			get { return m_CustomStyles; }
-			set { m_CustomStyles = value; }
-		}
-
-		public GUISettings settings {
-			get { return m_Settings; }
-		}
+		public Font font { get; set; }
+		public GUIStyle box { get; set; } = new GUIStyle { name = "box" };
+		public GUIStyle label { get; set; } = new GUIStyle { name = "label" };
+		public GUISettings settings { get; } = new GUISettings();
 
 		/// <summary>The skin GUI.skin falls back to: Unity's usual alignments and white text.</summary>
 		internal static GUISkin CreateDefault() {
 			GUISkin skin = new GUISkin();
 			skin.name = "DefaultSkin";
 			Color text = new Color(1f, 1f, 1f, 1f);
-			foreach (GUIStyle style in new GUIStyle[] { skin.m_box, skin.m_button, skin.m_label, skin.m_textField, skin.m_textArea, skin.m_toggle, skin.m_window }) {
+			foreach (GUIStyle style in new GUIStyle[] { skin.box, skin.label })
 				style.normal.textColor = text;
-				style.hover.textColor = text;
-				style.active.textColor = text;
-				style.focused.textColor = text;
-			}
-			skin.m_box.alignment = TextAnchor.UpperCenter;
-			skin.m_box.padding = new RectOffset(4, 4, 4, 4);
-			skin.m_button.alignment = TextAnchor.MiddleCenter;
-			skin.m_button.padding = new RectOffset(6, 6, 3, 3);
-			skin.m_label.alignment = TextAnchor.UpperLeft;
-			skin.m_label.wordWrap = true;
-			skin.m_textField.padding = new RectOffset(3, 3, 3, 3);
-			skin.m_textArea.padding = new RectOffset(3, 3, 3, 3);
-			skin.m_textArea.wordWrap = true;
-			skin.m_window.alignment = TextAnchor.UpperCenter;
+			skin.box.alignment = TextAnchor.UpperCenter;
+			skin.box.padding = new RectOffset(4, 4, 4, 4);
+			skin.label.alignment = TextAnchor.UpperLeft;
 			return skin;
 		}
 	}
@@ -351,10 +104,7 @@ namespace UnityEngine {
 		internal static void ResetState() {
 			currentSkin = null;
 			color = new Color(1f, 1f, 1f, 1f);
-			backgroundColor = new Color(1f, 1f, 1f, 1f);
-			contentColor = new Color(1f, 1f, 1f, 1f);
 			enabled = true;
-			depth = 0;
 			clips.Clear();
 			GUILayout.ResetState();
 		}
@@ -372,10 +122,7 @@ namespace UnityEngine {
 		}
 
 		public static Color color { get; set; }
-		public static Color backgroundColor { get; set; }
-		public static Color contentColor { get; set; }
 		public static bool enabled { get; set; }
-		public static int depth { get; set; }
 
 		// Where (0,0) of the current group or scroll view lies on the screen.
 		internal static Vector2 ClipOffset {
@@ -428,15 +175,7 @@ namespace UnityEngine {
 			IMGUIHost.Record("Label", ToScreen(position), text);
 		}
 
-		public static void Label(Rect position, Texture image) {
-			IMGUIHost.Record("Label", ToScreen(position), NameOf(image));
-		}
-
 		public static void Box(Rect position, string text) {
-			IMGUIHost.Record("Box", ToScreen(position), text);
-		}
-
-		public static void Box(Rect position, string text, GUIStyle style) {
 			IMGUIHost.Record("Box", ToScreen(position), text);
 		}
 
@@ -448,16 +187,8 @@ namespace UnityEngine {
 			IMGUIHost.Record("DrawTexture", ToScreen(position), NameOf(image));
 		}
 
-		public static bool Button(Rect position, string text) {
-			return DoButton(position, text);
-		}
-
 		public static bool Button(Rect position, string text, GUIStyle style) {
 			return DoButton(position, text);
-		}
-
-		public static bool Button(Rect position, Texture image) {
-			return DoButton(position, NameOf(image));
 		}
 
 		public static bool Button(Rect position, Texture image, GUIStyle style) {
@@ -467,10 +198,6 @@ namespace UnityEngine {
 		public static string TextField(Rect position, string text) {
 			IMGUIHost.Record("TextField", ToScreen(position), text);
 			return text ?? "";
-		}
-
-		public static string TextField(Rect position, string text, GUIStyle style) {
-			return TextField(position, text);
 		}
 
 		public static string PasswordField(Rect position, string password, char maskChar) {
@@ -486,14 +213,6 @@ namespace UnityEngine {
 
 		public static string TextArea(Rect position, string text, GUIStyle style) {
 			return TextArea(position, text);
-		}
-
-		public static void BeginGroup(Rect position) {
-			PushClip(position.x, position.y);
-		}
-
-		public static void EndGroup() {
-			PopClip();
 		}
 
 		public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) {
@@ -583,10 +302,6 @@ namespace UnityEngine {
 			return Place(width, height);
 		}
 
-		public static GUILayoutOption Width(float width) {
-			return new GUILayoutOption(GUILayoutOption.Kind.Width, width);
-		}
-
 		public static GUILayoutOption Height(float height) {
 			return new GUILayoutOption(GUILayoutOption.Kind.Height, height);
 		}
@@ -633,38 +348,8 @@ namespace UnityEngine {
 			EndGroup();
 		}
 
-		public static void BeginVertical(params GUILayoutOption[] options) {
-			BeginGroup(false);
-		}
-
-		public static void EndVertical() {
-			EndGroup();
-		}
-
-		public static void Space(float pixels) {
-			if (Top.horizontal)
-				Place(pixels - Spacing, 0f);
-			else
-				Place(0f, pixels - Spacing);
-		}
-
-		public static void FlexibleSpace() {
-		}
-
 		public static void Box(string text, params GUILayoutOption[] options) {
 			IMGUIHost.Record("Box", GUI.ToScreen(PlaceContent(text, GUI.skin.box, options)), text);
-		}
-
-		public static void Label(string text, params GUILayoutOption[] options) {
-			IMGUIHost.Record("Label", GUI.ToScreen(PlaceContent(text, GUI.skin.label, options)), text);
-		}
-
-		public static bool Button(string text, params GUILayoutOption[] options) {
-			return GUI.DoButton(PlaceContent(text, GUI.skin.button, options), text);
-		}
-
-		public static string TextField(string text, params GUILayoutOption[] options) {
-			return GUI.TextField(PlaceContent(text, GUI.skin.textField, options), text);
 		}
 	}
 
@@ -709,17 +394,11 @@ namespace UnityEngine {
 
 		/// <summary>A KeyDown event for the next frame's OnGUI (Event.current.keyCode, modifiers).</summary>
 		public static void QueueKey(KeyCode key, EventModifiers modifiers) {
-			queue.Add(new Event { type = EventType.KeyDown, keyCode = key, modifiers = modifiers, character = CharacterOf(key, modifiers) });
+			queue.Add(new Event { type = EventType.KeyDown, keyCode = key, modifiers = modifiers });
 		}
 
-		public static void QueueKey(KeyCode key) {
-			QueueKey(key, EventModifiers.None);
-		}
-
-		/// <summary>A MouseDown at this screen position (pixels, origin top left) for the next frame:
-		/// a Button whose rect contains it returns true in that pass.</summary>
 		public static void QueueMouseDown(Vector2 position) {
-			queue.Add(new Event { type = EventType.MouseDown, screenMousePosition = position, clickCount = 1 });
+			queue.Add(new Event { type = EventType.MouseDown, screenMousePosition = position });
 		}
 
 		/// <summary>One frame of OnGUI: one pass per queued event, then the recorded Repaint pass.</summary>
@@ -758,19 +437,6 @@ namespace UnityEngine {
 				return false;
 			clicks.RemoveAt(i);
 			return true;
-		}
-
-		static char CharacterOf(KeyCode key, EventModifiers modifiers) {
-			bool shift = (modifiers & EventModifiers.Shift) != 0;
-			if (key >= KeyCode.A && key <= KeyCode.Z) {
-				char c = (char)('a' + (key - KeyCode.A));
-				return shift ? char.ToUpperInvariant(c) : c;
-			}
-			if (key >= KeyCode.Alpha0 && key <= KeyCode.Alpha9)
-				return (char)('0' + (key - KeyCode.Alpha0));
-			if (key == KeyCode.Space)
-				return ' ';
-			return '\0';
 		}
 	}
 }

@@ -163,7 +163,6 @@ namespace UnityEngine {
 
 		static readonly Dictionary<KeyCode, KeyState> keys = new Dictionary<KeyCode, KeyState>();
 		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
-		static Vector3 mouse;
 
 		static Input() {
 			EngineLoop.Resetting += Clear;
@@ -172,7 +171,6 @@ namespace UnityEngine {
 		static void Clear() {
 			keys.Clear();
 			axes.Clear();
-			mouse = new Vector3(0f, 0f, 0f);
 		}
 
 		static int Frame {
@@ -196,7 +194,7 @@ namespace UnityEngine {
 			keys[key] = new KeyState { downFrame = next, upFrame = int.MaxValue };
 		}
 
-		/// <summary>Up on the next frame (GetKeyUp true then); no longer held from then on.</summary>
+		/// <summary>No longer held from the next frame on.</summary>
 		public static void Release(KeyCode key) {
 			int next = Frame + 1;
 			KeyState state;
@@ -204,14 +202,9 @@ namespace UnityEngine {
 				state.upFrame = Math.Max(next, state.downFrame);
 		}
 
-		/// <summary>GetAxis and GetAxisRaw return this value until it is changed.</summary>
+		/// <summary>GetAxis returns this value until it is changed.</summary>
 		public static void SetAxis(string axisName, float value) {
 			axes[axisName] = value;
-		}
-
-		/// <summary>Where Input.mousePosition says the pointer is (pixels, origin bottom left).</summary>
-		public static void SetMousePosition(Vector3 position) {
-			mouse = position;
 		}
 
 		// Game side.
@@ -227,52 +220,9 @@ namespace UnityEngine {
 			return keys.TryGetValue(key, out state) && state.downFrame == Frame;
 		}
 
-		public static bool GetKeyUp(KeyCode key) {
-			KeyState state;
-			return keys.TryGetValue(key, out state) && state.upFrame == Frame;
-		}
-
 		public static float GetAxis(string axisName) {
 			float value;
 			return axes.TryGetValue(axisName, out value) ? value : 0f;
-		}
-
-		public static float GetAxisRaw(string axisName) {
-			return GetAxis(axisName);
-		}
-
-		public static bool GetMouseButton(int button) {
-			return GetKey(KeyCode.Mouse0 + button);
-		}
-
-		public static bool GetMouseButtonDown(int button) {
-			return GetKeyDown(KeyCode.Mouse0 + button);
-		}
-
-		public static bool GetMouseButtonUp(int button) {
-			return GetKeyUp(KeyCode.Mouse0 + button);
-		}
-
-		public static Vector3 mousePosition {
-			get { return mouse; }
-		}
-
-		public static bool anyKey {
-			get {
-				foreach (KeyCode key in keys.Keys)
-					if (GetKey(key))
-						return true;
-				return false;
-			}
-		}
-
-		public static bool anyKeyDown {
-			get {
-				foreach (KeyCode key in keys.Keys)
-					if (GetKeyDown(key))
-						return true;
-				return false;
-			}
 		}
 	}
 
@@ -309,81 +259,37 @@ namespace UnityEngine {
 		public EventType type { get; set; }
 		public KeyCode keyCode { get; set; }
 		public EventModifiers modifiers { get; set; }
-		public char character { get; set; }
-		public int button { get; set; }
-		public int clickCount { get; set; }
 
 		// Screen position (IMGUI: pixels, origin top left); mousePosition is relative to the
 		// current group or scroll view, as in Unity.
 		internal Vector2 screenMousePosition;
-
-		public Event() {
-		}
-
-		public Event(Event other) {
-			type = other.type;
-			keyCode = other.keyCode;
-			modifiers = other.modifiers;
-			character = other.character;
-			button = other.button;
-			clickCount = other.clickCount;
-			screenMousePosition = other.screenMousePosition;
-		}
 
 		public Vector2 mousePosition {
 			get {
 				Vector2 offset = GUI.ClipOffset;
 				return new Vector2(screenMousePosition.x - offset.x, screenMousePosition.y - offset.y);
 			}
-			set {
-				Vector2 offset = GUI.ClipOffset;
-				screenMousePosition = new Vector2(value.x + offset.x, value.y + offset.y);
-			}
 		}
 
 		public bool shift {
 			get { return (modifiers & EventModifiers.Shift) != 0; }
-			set { SetModifier(EventModifiers.Shift, value); }
 		}
 
 		public bool control {
 			get { return (modifiers & EventModifiers.Control) != 0; }
-			set { SetModifier(EventModifiers.Control, value); }
 		}
 
 		public bool alt {
 			get { return (modifiers & EventModifiers.Alt) != 0; }
-			set { SetModifier(EventModifiers.Alt, value); }
 		}
 
 		public bool command {
 			get { return (modifiers & EventModifiers.Command) != 0; }
-			set { SetModifier(EventModifiers.Command, value); }
-		}
-
-		public bool isKey {
-			get { return type == EventType.KeyDown || type == EventType.KeyUp; }
-		}
-
-		public bool isMouse {
-			get { return type == EventType.MouseDown || type == EventType.MouseUp || type == EventType.MouseMove || type == EventType.MouseDrag; }
-		}
-
-		void SetModifier(EventModifiers flag, bool on) {
-			modifiers = on ? (modifiers | flag) : (modifiers & ~flag);
 		}
 
 		/// <summary>Marks the event as handled: later controls in the pass see EventType.Used.</summary>
 		public void Use() {
 			type = EventType.Used;
-		}
-
-		public override string ToString() {
-			if (isKey)
-				return type + " " + keyCode + (modifiers != EventModifiers.None ? " (" + modifiers + ")" : "");
-			if (isMouse)
-				return type + " " + screenMousePosition.x + "," + screenMousePosition.y;
-			return type.ToString();
 		}
 	}
 }

@@ -20,8 +20,6 @@ namespace UnityEngine {
 		float clipLength;
 		public WrapMode wrapMode = WrapMode.Default;
 
-		public AnimationClip() { }
-
 		/// <summary>Host: a placeholder clip of the given length in seconds.</summary>
 		public AnimationClip(string name, float length) {
 			this.name = name;
@@ -61,30 +59,9 @@ namespace UnityEngine {
 		}
 
 		public float time {
-			get {
-				if (owner != null)
-					owner.Advance();
-				return Now();
-			}
 			set {
 				time0 = value;
 				startedAt = Time.time;
-			}
-		}
-
-		public bool enabled {
-			get {
-				if (owner != null)
-					owner.Advance();
-				return playing;
-			}
-			set {
-				if (owner == null)
-					return;
-				if (value)
-					owner.Begin(this);
-				else
-					owner.Halt(this);
 			}
 		}
 
@@ -148,12 +125,6 @@ namespace UnityEngine {
 				Advance();
 				return current != null;
 			}
-		}
-
-		public bool IsPlaying(string name) {
-			Own();
-			Advance();
-			return current != null && current.name == name;
 		}
 
 		/// <summary>Plays the default clip (added under its own name if it is not there yet).</summary>
@@ -255,12 +226,6 @@ namespace UnityEngine {
 			s.weight = 1f;
 			if (fromStart)
 				Played.Add(s.name);
-		}
-
-		internal void Halt(AnimationState s) {
-			if (current == s)
-				current = null;
-			Reset(s);
 		}
 
 		void StartNow(AnimationState s, float at) {
@@ -371,21 +336,15 @@ namespace UnityEngine {
 	public class AudioSource : Behaviour {
 		public AudioClip clip;
 		public float volume = 1f;
-		public float pitch = 1f;
 		public bool loop;
 		public bool playOnAwake = true;
-		public float spatialBlend;
-		public bool mute;
-		/// <summary>Host: how many times Play or PlayOneShot was called.</summary>
+		/// <summary>Host: how many times Play was called.</summary>
 		public int playCount;
-		/// <summary>Host: the clip of the last Play or PlayOneShot.</summary>
+		/// <summary>Host: the clip of the last Play.</summary>
 		public AudioClip lastPlayed;
 
 		bool playing;
-		bool paused;
 		float startedAt;
-		float pausedElapsed;
-		float oneShotUntil = -1f;
 
 		void OnEnable() {
 			if (playOnAwake && clip != null)
@@ -394,8 +353,6 @@ namespace UnityEngine {
 
 		void OnDisable() {
 			playing = false;
-			paused = false;
-			oneShotUntil = -1f;
 		}
 
 		public void Play() {
@@ -404,127 +361,41 @@ namespace UnityEngine {
 			if (clip == null)
 				return;
 			playing = true;
-			paused = false;
 			startedAt = Time.time;
-		}
-
-		public void PlayOneShot(AudioClip clip) {
-			PlayOneShot(clip, 1f);
-		}
-
-		public void PlayOneShot(AudioClip clip, float volumeScale) {
-			playCount++;
-			lastPlayed = clip;
-			if (clip != null)
-				oneShotUntil = Math.Max(oneShotUntil, Time.time + clip.length);
 		}
 
 		public void Stop() {
 			playing = false;
-			paused = false;
-			oneShotUntil = -1f;
-		}
-
-		public void Pause() {
-			if (!playing || paused)
-				return;
-			pausedElapsed = Time.time - startedAt;
-			paused = true;
-		}
-
-		public void UnPause() {
-			if (!paused)
-				return;
-			paused = false;
-			startedAt = Time.time - pausedElapsed;
 		}
 
 		public bool isPlaying {
 			get {
-				if (Time.time < oneShotUntil)
-					return true;
-				if (!playing || paused || clip == null)
+				if (!playing || clip == null)
 					return false;
 				return loop || Time.time - startedAt < clip.length;
 			}
 		}
-
-		public float time {
-			get {
-				if (!playing || clip == null)
-					return 0f;
-				float elapsed = paused ? pausedElapsed : Time.time - startedAt;
-				if (clip.length <= 0f)
-					return 0f;
-				if (loop)
-					return elapsed % clip.length;
-				return Math.Min(elapsed, clip.length);
-			}
-			set {
-				if (paused)
-					pausedElapsed = value;
-				else
-					startedAt = Time.time - value;
-			}
-		}
 	}
 
-	/// <summary>Emits nothing; only whether it plays.</summary>
+	/// <summary>Emits nothing: Play and Stop do nothing.</summary>
 	public class ParticleSystem : Component {
-		bool playing;
+		public void Play() { }
 
-		public bool isPlaying { get { return playing; } }
-
-		public void Play() {
-			Play(true);
-		}
-
-		public void Play(bool withChildren) {
-			foreach (ParticleSystem p in Systems(withChildren))
-				p.playing = true;
-		}
-
-		public void Stop() {
-			Stop(true);
-		}
-
-		public void Stop(bool withChildren) {
-			foreach (ParticleSystem p in Systems(withChildren))
-				p.playing = false;
-		}
-
-		public void Clear() { }
-
-		ParticleSystem[] Systems(bool withChildren) {
-			if (!withChildren)
-				return new ParticleSystem[] { this };
-			return GetComponentsInChildren<ParticleSystem>(true);
-		}
+		public void Stop() { }
 	}
 
-	public class Light : Behaviour {
-		public float intensity = 1f;
-		public Color color = Color.white;
-		public float range = 10f;
-	}
+	public class Light : Behaviour { }
 
 	/// <summary>Draws nothing: holds its materials. `material` gives this renderer its own copy, as in Unity.</summary>
 	public class Renderer : Component {
-		public bool enabled = true;
 		Material[] mats = new Material[1];
 
 		public Material sharedMaterial {
-			get { return mats.Length > 0 ? mats[0] : null; }
 			set {
 				Material[] m = mats.Length > 0 ? (Material[])mats.Clone() : new Material[1];
 				m[0] = value;
 				mats = m;
 			}
-		}
-
-		public Material[] sharedMaterials {
-			get { return (Material[])mats.Clone(); }
-			set { mats = value != null ? (Material[])value.Clone() : new Material[0]; }
 		}
 
 		public Material material {
@@ -533,17 +404,6 @@ namespace UnityEngine {
 					mats = new Material[1];
 				return OwnAt(0);
 			}
-			set { sharedMaterial = value; }
-		}
-
-		public Material[] materials {
-			get {
-				Material[] result = new Material[mats.Length];
-				for (int i = 0; i < mats.Length; i++)
-					result[i] = OwnAt(i);
-				return result;
-			}
-			set { sharedMaterials = value; }
 		}
 
 		Material OwnAt(int i) {
@@ -602,8 +462,6 @@ namespace UnityEngine {
 	}
 
 	public class Sprite : Object {
-		public Texture2D texture;
-
 		/// <summary>Host: a placeholder sprite.</summary>
 		public Sprite(string name) {
 			this.name = name;
@@ -611,8 +469,6 @@ namespace UnityEngine {
 	}
 
 	public class Font : Object {
-		public Font() { }
-
 		public Font(string name) {
 			this.name = name;
 		}

@@ -13,49 +13,23 @@ using System.Text.Json;
 
 namespace UnityEngine {
 
-	public enum RuntimePlatform {
-		OSXEditor = 0,
-		OSXPlayer = 1,
-		WindowsPlayer = 2,
-		WindowsEditor = 7,
-		IPhonePlayer = 8,
-		Android = 11,
-		LinuxPlayer = 13,
-		LinuxEditor = 16,
-		WebGLPlayer = 17
-	}
-
 	/// <summary>A desktop player outside any web page: absoluteURL is always empty.</summary>
 	public static class Application {
 		/// <summary>Host: every URL the game asked to open, in order.</summary>
 		public static readonly List<string> OpenedUrls = new List<string>();
-		/// <summary>Host: set once Quit is called.</summary>
-		public static bool QuitRequested;
 
 		static Application() {
-			EngineLoop.Resetting += () => {
-				OpenedUrls.Clear();
-				QuitRequested = false;
-			};
+			EngineLoop.Resetting += OpenedUrls.Clear;
 		}
 
 		/// <summary>Not a web page, so there is no URL: always "", with no way to change it.</summary>
 		public static string absoluteURL { get { return ""; } }
 
-		public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
-		public static bool isMobilePlatform { get { return false; } }
-		public static bool isEditor { get { return false; } }
 		public static string unityVersion { get { return "5.6.7f1"; } }
-		public static string version { get { return "1.0"; } }
 
 		public static void OpenURL(string url) {
 			Console.WriteLine("OpenURL: " + url);
 			OpenedUrls.Add(url);
-		}
-
-		public static void Quit() {
-			Console.WriteLine("Quit");
-			QuitRequested = true;
 		}
 	}
 
@@ -68,21 +42,14 @@ namespace UnityEngine {
 		}
 
 		public static void SetInt(string key, int value) { values[key] = value; }
-		public static void SetFloat(string key, float value) { values[key] = value; }
 		public static void SetString(string key, string value) { values[key] = value; }
 
 		public static int GetInt(string key) { return GetInt(key, 0); }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
 		public static string GetString(string key) { return GetString(key, ""); }
 
 		public static int GetInt(string key, int defaultValue) {
 			object v;
 			return values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
-		}
-
-		public static float GetFloat(string key, float defaultValue) {
-			object v;
-			return values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
 		}
 
 		public static string GetString(string key, string defaultValue) {
@@ -170,27 +137,19 @@ namespace UnityEngine {
 	/// <summary>JSON to and from the public (and [SerializeField]) fields of [Serializable] classes.</summary>
 	public static class JsonUtility {
 		public static T FromJson<T>(string json) {
-			return (T)FromJson(json, typeof(T));
-		}
-
-		public static object FromJson(string json, Type type) {
 			if (string.IsNullOrEmpty(json))
-				return null;
+				return (T)(object)null;
 			using (JsonDocument doc = JsonDocument.Parse(json)) {
 				if (doc.RootElement.ValueKind != JsonValueKind.Object)
 					throw new ArgumentException("JSON must represent an object type.");
-				return Read(doc.RootElement, type);
+				return (T)Read(doc.RootElement, typeof(T));
 			}
 		}
 
 		public static string ToJson(object obj) {
-			return ToJson(obj, false);
-		}
-
-		public static string ToJson(object obj, bool prettyPrint) {
 			if (obj == null)
 				return "";
-			JsonWriterOptions options = new JsonWriterOptions { Indented = prettyPrint, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+			JsonWriterOptions options = new JsonWriterOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 			using (MemoryStream stream = new MemoryStream()) {
 				using (Utf8JsonWriter writer = new Utf8JsonWriter(stream, options))
 					WriteObject(writer, obj);
@@ -336,47 +295,27 @@ namespace UnityEngine {
 		}
 
 		public static void Log(object message) { Emit(Text(message)); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Emit("Warning: " + Text(message)); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Emit("Error: " + Text(message)); }
-		public static void LogError(object message, Object context) { LogError(message); }
 
 		public static void LogException(Exception exception) {
 			Emit("Error: " + exception.GetType().Name + ": " + exception.Message);
 		}
 
-		public static void LogException(Exception exception, Object context) { LogException(exception); }
-
-		public static void LogFormat(string format, params object[] args) {
-			Log(string.Format(CultureInfo.InvariantCulture, format, args));
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
 	public class HeaderAttribute : Attribute {
-		public readonly string header;
-		public HeaderAttribute(string header) { this.header = header; }
+		public HeaderAttribute(string header) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Class, Inherited = true, AllowMultiple = true)]
-	public class SpaceAttribute : Attribute {
-		public readonly float height;
-		public SpaceAttribute() { height = 8f; }
-		public SpaceAttribute(float height) { this.height = height; }
-	}
+	public class SpaceAttribute : Attribute { }
 
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
 	public class TooltipAttribute : Attribute {
-		public readonly string tooltip;
-		public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
+		public TooltipAttribute(string tooltip) { }
 	}
 
 	public class HideInInspector : Attribute { }
@@ -386,27 +325,11 @@ namespace UnityEngine {
 
 	[AttributeUsage(AttributeTargets.Class, Inherited = true, AllowMultiple = true)]
 	public class RequireComponent : Attribute {
-		public Type m_Type0;
-		public Type m_Type1;
-		public Type m_Type2;
-
-		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) {
-			m_Type0 = requiredComponent;
-			m_Type1 = requiredComponent2;
-		}
-
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) {
-			m_Type0 = requiredComponent;
-			m_Type1 = requiredComponent2;
-			m_Type2 = requiredComponent3;
-		}
+		public RequireComponent(Type requiredComponent) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Class, Inherited = false, AllowMultiple = false)]
 	public class AddComponentMenu : Attribute {
-		public readonly string componentMenu;
-		public AddComponentMenu(string menuName) { componentMenu = menuName; }
+		public AddComponentMenu(string menuName) { }
 	}
 }

@@ -8,9 +8,6 @@ namespace UnityEngine {
 
 	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
 
-	[System.Flags]
-	public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
-
 	public struct LayerMask {
 		// The standard layers plus the ones src/ names.
 		static readonly string[] names = {
@@ -18,34 +15,17 @@ namespace UnityEngine {
 			"AiBullet"
 		};
 
-		int mask;
-
-		public int value { get { return mask; } set { mask = value; } }
-
-		public static implicit operator int(LayerMask m) { return m.mask; }
-		public static implicit operator LayerMask(int m) { LayerMask l = new LayerMask(); l.mask = m; return l; }
-
 		public static int NameToLayer(string layerName) {
 			if (string.IsNullOrEmpty(layerName)) return -1;
 			for (int i = 0; i < names.Length; i++)
 				if (names[i] == layerName) return i;
 			return -1;
 		}
-
-		public static int GetMask(params string[] layerNames) {
-			int m = 0;
-			foreach (string n in layerNames) {
-				int l = NameToLayer(n);
-				if (l >= 0) m |= 1 << l;
-			}
-			return m;
-		}
 	}
 
 	public struct RaycastHit {
 		public Vector3 point;
 		public Vector3 normal;
-		public float distance;
 		public Collider collider;
 
 		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
@@ -60,19 +40,13 @@ namespace UnityEngine {
 	}
 
 	public struct ContactPoint {
-		public Vector3 point;
 		public Vector3 normal;
 	}
 
-	/// <summary>What a body is told when it runs into something: all about the other one.</summary>
+	/// <summary>What a body is told when it runs into something.</summary>
 	public class Collision {
 		public Vector3 relativeVelocity;
 		public ContactPoint[] contacts = new ContactPoint[0];
-		public Collider collider;
-		public Rigidbody rigidbody;
-
-		public GameObject gameObject { get { return collider != null ? collider.gameObject : (rigidbody != null ? rigidbody.gameObject : null); } }
-		public Transform transform { get { GameObject go = gameObject; return go != null ? go.transform : null; } }
 	}
 
 	public class Physics {
@@ -111,7 +85,6 @@ namespace UnityEngine {
 				best = t;
 				found = true;
 				hitInfo.collider = c;
-				hitInfo.distance = t;
 				hitInfo.point = origin + Mul(dir, t);
 				hitInfo.normal = n;
 			}
@@ -256,12 +229,9 @@ namespace UnityEngine {
 	public class CharacterController : Collider {
 		public float height = 2f;
 		public float radius = 0.5f;
-		bool grounded;
-		Vector3 moved;
 		List<Collider> triggersInside = new List<Collider>();
 
-		public bool isGrounded { get { return grounded; } }
-		public Vector3 velocity { get { return moved; } }
+		public bool isGrounded { get; private set; }
 
 		internal override Vector3 BoxSize() {
 			float w = 2f * radius;
@@ -270,15 +240,13 @@ namespace UnityEngine {
 
 		/// <summary>Moves by motion, axis by axis (x, z, then y), stopping at solid boxes and the
 		/// ground plane y = 0.</summary>
-		public CollisionFlags Move(Vector3 motion) {
-			CollisionFlags flags = CollisionFlags.None;
-			if (!enabled || !gameObject.activeInHierarchy) return flags;
+		public void Move(Vector3 motion) {
+			if (!enabled || !gameObject.activeInHierarchy) return;
 			List<Collider> solids = new List<Collider>();
 			List<Collider> others = Physics.Others(transform);
 			foreach (Collider c in others)
 				if (!c.isTrigger) solids.Add(c);
 
-			Vector3 start = transform.position;
 			Vector3 min, max;
 			WorldBox(out min, out max);
 			bool aboveGround = min.y >= -Physics.Eps;
@@ -288,22 +256,14 @@ namespace UnityEngine {
 				float d = delta[axis];
 				if (d == 0f) continue;
 				float allowed = Allowed(axis, d, min, max, solids, aboveGround);
-				if (allowed != d) {
-					if (axis == 1) flags |= d < 0 ? CollisionFlags.Below : CollisionFlags.Above;
-					else flags |= CollisionFlags.Sides;
-				}
 				Vector3 step = Physics.Axis(axis, allowed);
 				min += step;
 				max += step;
 				transform.position = transform.position + step;
 			}
 
-			grounded = motion.y <= 0f && SupportGap(min, max, solids, aboveGround) <= 1e-3f;
-			if (grounded) flags |= CollisionFlags.Below;
-			float dt = Time.deltaTime;
-			moved = dt > 0f ? Physics.Mul(transform.position - start, 1f / dt) : Vector3.zero;
+			isGrounded = motion.y <= 0f && SupportGap(min, max, solids, aboveGround) <= 1e-3f;
 			UpdateTriggers(min, max, others);
-			return flags;
 		}
 
 		// How far the box may go along axis (signed d) before touching a solid box or the ground.
@@ -361,29 +321,25 @@ namespace UnityEngine {
 		}
 	}
 
-	/// <summary>A body moved by its velocity each FixedUpdate, with gravity and drag. Its box is the
+	/// <summary>A body moved by its velocity each FixedUpdate, with gravity. Its box is the
 	/// first enabled collider on its own object (a body without one only meets the ground); entering a
 	/// solid box stops it along that box's face and sends OnCollisionEnter to both objects, entering a
 	/// trigger sends OnTriggerEnter (and OnTriggerExit on leaving).</summary>
 	public class Rigidbody : Component {
 		public Vector3 velocity;
-		public float mass = 1f;
-		public float drag;
 		public bool useGravity = true;
-		public bool isKinematic;
 		Vector3 pendingAcceleration;
 		List<Collider> touching = new List<Collider>();
 		List<Collider> triggersInside = new List<Collider>();
 
 		const float Skin = 1e-3f;
 
+		// Every body's mass is 1.
 		public void AddForce(Vector3 force, ForceMode mode) {
-			if (isKinematic) return;
-			float m = mass > 0f ? mass : 1f;
 			switch (mode) {
-			case ForceMode.Force: pendingAcceleration += Physics.Mul(force, 1f / m); break;
+			case ForceMode.Force:
 			case ForceMode.Acceleration: pendingAcceleration += force; break;
-			case ForceMode.Impulse: velocity += Physics.Mul(force, 1f / m); break;
+			case ForceMode.Impulse:
 			case ForceMode.VelocityChange: velocity += force; break;
 			}
 		}
@@ -391,7 +347,6 @@ namespace UnityEngine {
 		/// <summary>Pushes away from explosionPosition (moved down by upwardsModifier), with force
 		/// falling off linearly to nothing at explosionRadius.</summary>
 		public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier) {
-			if (isKinematic) return;
 			Vector3 pos = BodyCenter();
 			float dist = Physics.Length(pos - explosionPosition);
 			if (explosionRadius > 0f && dist >= explosionRadius) return;
@@ -403,16 +358,11 @@ namespace UnityEngine {
 		}
 
 		void FixedUpdate() {
-			if (isKinematic) return;
 			float dt = Time.deltaTime;
 			if (dt <= 0f) return;
 			if (useGravity) velocity += Physics.Mul(Physics.gravity, dt);
 			velocity += Physics.Mul(pendingAcceleration, dt);
 			pendingAcceleration = Vector3.zero;
-			if (drag > 0f) {
-				float k = 1f - drag * dt;
-				velocity = Physics.Mul(velocity, k > 0f ? k : 0f);
-			}
 
 			Collider own = OwnCollider();
 			Vector3 min, max;
@@ -473,7 +423,7 @@ namespace UnityEngine {
 				Translate(step, ref min, ref max);
 				if (cBest != null && !hitNow.Contains(cBest)) {
 					hitNow.Add(cBest);
-					if (!touching.Contains(cBest)) SendCollision(own, cBest, nBest, min, max);
+					if (!touching.Contains(cBest)) SendCollision(own, cBest, nBest);
 				}
 				// Stop along the face; keep sliding along it with what is left of the motion.
 				float vn = Physics.Dot(velocity, nBest);
@@ -516,32 +466,22 @@ namespace UnityEngine {
 			return Physics.Mul(min + max, 0.5f);
 		}
 
-		// OnCollisionEnter to both: each learns about the other; normal points toward the receiver.
-		void SendCollision(Collider own, Collider other, Vector3 normal, Vector3 min, Vector3 max) {
-			Vector3 bMin, bMax;
-			other.WorldBox(out bMin, out bMax);
-			Vector3 c = Physics.Mul(min + max, 0.5f);
-			Vector3 point = new Vector3(Clamp(c.x, bMin.x, bMax.x), Clamp(c.y, bMin.y, bMax.y), Clamp(c.z, bMin.z, bMax.z));
+		// OnCollisionEnter to both: the relative velocity and a contact whose normal points toward the receiver.
+		void SendCollision(Collider own, Collider other, Vector3 normal) {
 			Rigidbody otherBody = other.attachedRigidbody;
 			Vector3 relative = velocity - (otherBody != null ? otherBody.velocity : Vector3.zero);
 
 			Collision toSelf = new Collision();
-			toSelf.collider = other;
-			toSelf.rigidbody = otherBody;
 			toSelf.relativeVelocity = relative;
-			toSelf.contacts = new ContactPoint[] { new ContactPoint { point = point, normal = normal } };
+			toSelf.contacts = new ContactPoint[] { new ContactPoint { normal = normal } };
 
 			Collision toOther = new Collision();
-			toOther.collider = own;
-			toOther.rigidbody = this;
 			toOther.relativeVelocity = relative;
-			toOther.contacts = new ContactPoint[] { new ContactPoint { point = point, normal = Physics.Mul(normal, -1f) } };
+			toOther.contacts = new ContactPoint[] { new ContactPoint { normal = Physics.Mul(normal, -1f) } };
 
 			Physics.Send(own, "OnCollisionEnter", toSelf);
 			Physics.Send(other, "OnCollisionEnter", toOther);
 		}
-
-		static float Clamp(float v, float lo, float hi) { return v < lo ? lo : (v > hi ? hi : v); }
 
 		/// <summary>Sends OnTriggerEnter for the colliders in now but not in inside and OnTriggerExit
 		/// for those that were inside and are gone (a destroyed or disabled one just drops out), then

@@ -11,25 +11,17 @@ namespace UnityEngine.Events {
 	/// <summary>Listeners added at run time (Unity's persistent, inspector-set calls are not modelled).</summary>
 	[Serializable]
 	public abstract class UnityEventBase {
-		public abstract void RemoveAllListeners();
 	}
 
 	[Serializable]
 	public class UnityEvent : UnityEventBase {
 		[SerializeField] List<UnityAction> m_Calls = new List<UnityAction>();
 
-		public UnityEvent() {
-		}
-
 		public void AddListener(UnityAction call) {
 			m_Calls.Add(call);
 		}
 
-		public void RemoveListener(UnityAction call) {
-			m_Calls.Remove(call);
-		}
-
-		public override void RemoveAllListeners() {
+		public void RemoveAllListeners() {
 			m_Calls.Clear();
 		}
 
@@ -45,19 +37,8 @@ namespace UnityEngine.Events {
 	public class UnityEvent<T0> : UnityEventBase {
 		[SerializeField] List<UnityAction<T0>> m_Calls = new List<UnityAction<T0>>();
 
-		public UnityEvent() {
-		}
-
 		public void AddListener(UnityAction<T0> call) {
 			m_Calls.Add(call);
-		}
-
-		public void RemoveListener(UnityAction<T0> call) {
-			m_Calls.Remove(call);
-		}
-
-		public override void RemoveAllListeners() {
-			m_Calls.Clear();
 		}
 
 		public void Invoke(T0 arg0) {
@@ -84,24 +65,13 @@ namespace UnityEngine.EventSystems {
 	}
 
 	public class BaseEventData {
-		readonly EventSystem m_EventSystem;
-
 		public BaseEventData(EventSystem eventSystem) {
-			m_EventSystem = eventSystem;
-		}
-
-		public bool used { get; private set; }
-
-		public void Use() {
-			used = true;
 		}
 	}
 
 	public class PointerEventData : BaseEventData {
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) {
 		}
-
-		public Vector2 position { get; set; }
 	}
 }
 
@@ -110,30 +80,8 @@ namespace UnityEngine {
 	}
 
 	public class CanvasGroup : Behaviour {
-		[SerializeField] float m_Alpha = 1f;
-		[SerializeField] bool m_Interactable = true;
-		[SerializeField] bool m_BlocksRaycasts = true;
-		[SerializeField] bool m_IgnoreParentGroups;
-
-		public float alpha {
-			get { return m_Alpha; }
-			set { m_Alpha = Mathf.Clamp01(value); }
-		}
-
-		public bool interactable {
-			get { return m_Interactable; }
-			set { m_Interactable = value; }
-		}
-
-		public bool blocksRaycasts {
-			get { return m_BlocksRaycasts; }
-			set { m_BlocksRaycasts = value; }
-		}
-
-		public bool ignoreParentGroups {
-			get { return m_IgnoreParentGroups; }
-			set { m_IgnoreParentGroups = value; }
-		}
+		public bool interactable { get; set; } = true;
+		public bool ignoreParentGroups { get; set; }
 	}
 
 	public class CanvasRenderer : Component {
@@ -154,12 +102,7 @@ namespace UnityEngine.UI {
 	using UnityEngine.EventSystems;
 
 	public abstract class Graphic : UIBehaviour {
-		[SerializeField] Color m_Color = new Color(1f, 1f, 1f, 1f);
-
-		public virtual Color color {
-			get { return m_Color; }
-			set { m_Color = value; }
-		}
+		public virtual Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
 	}
 
 	public abstract class MaskableGraphic : Graphic {
@@ -167,109 +110,36 @@ namespace UnityEngine.UI {
 
 	public class Text : MaskableGraphic {
 		[SerializeField] string m_Text = "";
-		[SerializeField] Font m_Font;
-		[SerializeField] int m_FontSize = 14;
-		[SerializeField] FontStyle m_FontStyle;
-		[SerializeField] TextAnchor m_Alignment;
 
 		public virtual string text {
 			get { return m_Text; }
 			set { m_Text = value ?? ""; }
 		}
-
-		public Font font {
-			get { return m_Font; }
-			set { m_Font = value; }
-		}
-
-		public int fontSize {
-			get { return m_FontSize; }
-			set { m_FontSize = value; }
-		}
-
-		public FontStyle fontStyle {
-			get { return m_FontStyle; }
-			set { m_FontStyle = value; }
-		}
-
-		public TextAnchor alignment {
-			get { return m_Alignment; }
-			set { m_Alignment = value; }
-		}
 	}
 
 	public class Image : MaskableGraphic {
-		[SerializeField] Sprite m_Sprite;
-		[SerializeField] float m_FillAmount = 1f;
-
-		public Sprite sprite {
-			get { return m_Sprite; }
-			set { m_Sprite = value; }
-		}
-
-		public float fillAmount {
-			get { return m_FillAmount; }
-			set { m_FillAmount = Mathf.Clamp01(value); }
-		}
+		public Sprite sprite { get; set; }
 	}
 
 	[Serializable]
 	public struct SpriteState {
-		[SerializeField] Sprite m_HighlightedSprite;
-		[SerializeField] Sprite m_PressedSprite;
-		[SerializeField] Sprite m_SelectedSprite;
-		[SerializeField] Sprite m_DisabledSprite;
-
-		public Sprite highlightedSprite {
-			get { return m_HighlightedSprite; }
-			set { m_HighlightedSprite = value; }
-		}
-
-		public Sprite pressedSprite {
-			get { return m_PressedSprite; }
-			set { m_PressedSprite = value; }
-		}
-
-		public Sprite selectedSprite {
-			get { return m_SelectedSprite; }
-			set { m_SelectedSprite = value; }
-		}
-
-		public Sprite disabledSprite {
-			get { return m_DisabledSprite; }
-			set { m_DisabledSprite = value; }
-		}
+		public Sprite highlightedSprite { get; set; }
+		public Sprite disabledSprite { get; set; }
 	}
 
 	public class Selectable : UIBehaviour {
-		[SerializeField] bool m_Interactable = true;
-		[SerializeField] SpriteState m_SpriteState;
-		[SerializeField] Graphic m_TargetGraphic;
-
-		public bool interactable {
-			get { return m_Interactable; }
-			set { m_Interactable = value; }
-		}
-
-		public SpriteState spriteState {
-			get { return m_SpriteState; }
-			set { m_SpriteState = value; }
-		}
-
-		public Graphic targetGraphic {
-			get { return m_TargetGraphic; }
-			set { m_TargetGraphic = value; }
-		}
+		public bool interactable { get; set; } = true;
+		public SpriteState spriteState { get; set; }
+		public Graphic targetGraphic { get; set; }
 
 		public Image image {
-			get { return m_TargetGraphic as Image; }
-			set { m_TargetGraphic = value; }
+			get { return targetGraphic as Image; }
 		}
 
 		/// <summary>interactable, and no CanvasGroup on this object or above it turns interaction off
 		/// (a group with ignoreParentGroups stops the search), as in Unity.</summary>
 		public virtual bool IsInteractable() {
-			if (!m_Interactable)
+			if (!interactable)
 				return false;
 			for (Transform t = transform; t != null; t = t.parent) {
 				CanvasGroup group = t.GetComponent<CanvasGroup>();
@@ -289,12 +159,7 @@ namespace UnityEngine.UI {
 		public class ButtonClickedEvent : UnityEvent {
 		}
 
-		[SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-
-		public ButtonClickedEvent onClick {
-			get { return m_OnClick; }
-			set { m_OnClick = value; }
-		}
+		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
 	}
 
 	public class InputField : Selectable {
@@ -302,14 +167,7 @@ namespace UnityEngine.UI {
 		public class OnChangeEvent : UnityEvent<string> {
 		}
 
-		[Serializable]
-		public class SubmitEvent : UnityEvent<string> {
-		}
-
 		[SerializeField] string m_Text = "";
-		[SerializeField] Text m_TextComponent;
-		[SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-		[SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
 
 		/// <summary>Setting a different text sends onValueChanged, as in Unity.</summary>
 		public string text {
@@ -319,161 +177,76 @@ namespace UnityEngine.UI {
 				if (v == m_Text)
 					return;
 				m_Text = v;
-				if (m_TextComponent != null)
-					m_TextComponent.text = v;
-				m_OnValueChanged.Invoke(v);
+				onValueChanged.Invoke(v);
 			}
 		}
 
-		public Text textComponent {
-			get { return m_TextComponent; }
-			set { m_TextComponent = value; }
-		}
-
-		public OnChangeEvent onValueChanged {
-			get { return m_OnValueChanged; }
-			set { m_OnValueChanged = value; }
-		}
-
-		public SubmitEvent onEndEdit {
-			get { return m_OnEndEdit; }
-			set { m_OnEndEdit = value; }
-		}
+		public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
 	}
 
 	public class Dropdown : Selectable {
 		[Serializable]
 		public class OptionData {
-			[SerializeField] string m_Text;
-			[SerializeField] Sprite m_Image;
-
-			public OptionData() {
-			}
-
 			public OptionData(string text) {
-				m_Text = text;
+				this.text = text;
 			}
 
-			public OptionData(Sprite image) {
-				m_Image = image;
-			}
-
-			public OptionData(string text, Sprite image) {
-				m_Text = text;
-				m_Image = image;
-			}
-
-			public string text {
-				get { return m_Text; }
-				set { m_Text = value; }
-			}
-
-			public Sprite image {
-				get { return m_Image; }
-				set { m_Image = value; }
-			}
+			public string text { get; set; }
 		}
 
 		[Serializable]
 		public class DropdownEvent : UnityEvent<int> {
 		}
 
-		[SerializeField] List<OptionData> m_Options = new List<OptionData>();
 		[SerializeField] int m_Value;
-		[SerializeField] Text m_CaptionText;
-		[SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
 
-		public List<OptionData> options {
-			get { return m_Options; }
-			set { m_Options = value; RefreshShownValue(); }
-		}
+		public List<OptionData> options { get; set; } = new List<OptionData>();
 
 		/// <summary>The chosen index (kept within the options); a change sends onValueChanged.</summary>
 		public int value {
 			get { return m_Value; }
 			set {
-				int v = m_Options.Count == 0 ? 0 : Mathf.Clamp(value, 0, m_Options.Count - 1);
+				int v = options.Count == 0 ? 0 : Mathf.Clamp(value, 0, options.Count - 1);
 				if (v == m_Value)
 					return;
 				m_Value = v;
-				RefreshShownValue();
-				m_OnValueChanged.Invoke(v);
+				onValueChanged.Invoke(v);
 			}
 		}
 
-		public Text captionText {
-			get { return m_CaptionText; }
-			set { m_CaptionText = value; }
-		}
-
-		public DropdownEvent onValueChanged {
-			get { return m_OnValueChanged; }
-			set { m_OnValueChanged = value; }
-		}
-
-		public void AddOptions(List<OptionData> options) {
-			m_Options.AddRange(options);
-			RefreshShownValue();
-		}
+		public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
 
 		public void AddOptions(List<string> options) {
 			foreach (string option in options)
-				m_Options.Add(new OptionData(option));
-			RefreshShownValue();
+				this.options.Add(new OptionData(option));
 		}
 
 		public void ClearOptions() {
-			m_Options.Clear();
+			options.Clear();
 			m_Value = 0;
-			RefreshShownValue();
-		}
-
-		/// <summary>Shows the chosen option's text in the caption, if there is one.</summary>
-		public void RefreshShownValue() {
-			if (m_CaptionText == null)
-				return;
-			m_CaptionText.text = m_Value >= 0 && m_Value < m_Options.Count ? (m_Options[m_Value].text ?? "") : "";
 		}
 	}
 }
 
 namespace UnityEngine.SceneManagement {
 	public struct Scene {
-		readonly int m_BuildIndex;
-		readonly string m_Name;
-
-		internal Scene(int buildIndex, string name) {
-			m_BuildIndex = buildIndex;
-			m_Name = name;
+		internal Scene(int buildIndex) {
+			this.buildIndex = buildIndex;
 		}
 
-		public int buildIndex {
-			get { return m_BuildIndex; }
-		}
-
-		public string name {
-			get { return m_Name ?? ""; }
-		}
-
-		public bool IsValid() {
-			return true;
-		}
+		public int buildIndex { get; }
 	}
 
-	/// <summary>One scene, set by the host; LoadScene only records the request.</summary>
+	/// <summary>One scene, set by the host.</summary>
 	public static class SceneManager {
-		static Scene active = new Scene(0, "Main");
-
-		/// <summary>Every LoadScene call, as "index" or name, in order.</summary>
-		public static readonly List<string> LoadRequests = new List<string>();
+		static Scene active = new Scene(0);
 
 		static SceneManager() {
 			EngineLoop.Resetting += Clear;
 		}
 
 		static void Clear() {
-			active = new Scene(0, "Main");
-			LoadRequests.Clear();
+			active = new Scene(0);
 		}
 
 		public static Scene GetActiveScene() {
@@ -482,17 +255,7 @@ namespace UnityEngine.SceneManagement {
 
 		/// <summary>Host side: which scene is open (its build index and name).</summary>
 		public static void SetActiveScene(int buildIndex, string name) {
-			active = new Scene(buildIndex, name);
-		}
-
-		public static void LoadScene(int sceneBuildIndex) {
-			LoadRequests.Add(sceneBuildIndex.ToString());
-			Debug.Log("SceneManager.LoadScene(" + sceneBuildIndex + ")");
-		}
-
-		public static void LoadScene(string sceneName) {
-			LoadRequests.Add(sceneName);
-			Debug.Log("SceneManager.LoadScene(\"" + sceneName + "\")");
+			active = new Scene(buildIndex);
 		}
 	}
 }
