@@ -77,8 +77,7 @@ public static partial class Scenes
 		slots.loadingPan = Prefabs.Make("Loading", characterPanel, Vector3.zero, false);
 		Prefabs.Make("LoadingText", slots.loadingPan, Vector3.zero).AddComponent<Text>().text = "Loading...";
 		MenuButton(characterPanel, "Close", chose.CloseCharacterMenu);
-		// The panel's button opens it and has it list the characters.
-		MenuButton(serverMenu, "Characters", () => { chose.OpenCharacterMenu(); slots.refresh(); });
+		MenuButton(serverMenu, "Characters", chose.OpenCharacterMenu);
 		using (EngineLoop.Assets()) {
 			slots.team_prefab = Prefabs.Make("CharacterButton", null, Vector3.zero);
 			slots.team_prefab.AddComponent<Image>();
