@@ -167,6 +167,8 @@ public class PlayerTests : EngineTest
 			IMGUIHost.Drawn.Where(i => i.Kind == "Box" && i.Rect.y < 30).Select(i => i.Text));
 
 		Take(1);
+		// The top bar lights the weapon in hand alone.
+		Assert.Equal(new[] { "Shotgun" }, IMGUIHost.Drawn.Where(i => i.Kind == "Box" && i.Rect.y < 30 && i.Color.a > 0.5f).Select(i => i.Text));
 		Assert.Equal("8 | 4", Ammo());
 		Press(KeyCode.Mouse0);
 		Assert.Equal("7 | 4", Ammo());

@@ -361,6 +361,7 @@ namespace UnityEngine {
 			public Rect Rect;
 			public string Text;
 			public bool Enabled;
+			public Color Color;
 
 			public override string ToString() {
 				return Kind + " \"" + Text + "\" (" + Rect.x + ", " + Rect.y + ", " + Rect.width + ", " + Rect.height + ")" + (Enabled ? "" : " disabled");
@@ -428,7 +429,7 @@ namespace UnityEngine {
 		internal static void Record(string kind, Rect rect, string text) {
 			if (!recording)
 				return;
-			Drawn.Add(new Item { Kind = kind, Rect = rect, Text = text ?? "", Enabled = GUI.enabled });
+			Drawn.Add(new Item { Kind = kind, Rect = rect, Text = text ?? "", Enabled = GUI.enabled, Color = GUI.color });
 		}
 
 		internal static bool TakeClick(string text) {
