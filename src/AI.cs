@@ -309,7 +309,7 @@ public class AI : MonoBehaviour
 
     /// <summary>
     /// Gun attacks fire a spree then reload; melee plays the clip, waits secondsToDoAttack, and
-    /// plays the hit sound only if still in range.
+    /// plays the hit sound and deals its damage only if still in range.
     /// </summary>
     IEnumerator DoAttack()
     {
@@ -342,6 +342,8 @@ public class AI : MonoBehaviour
                     if (isAttacking)
                     {
                         Audio.instance.PlaySound(attackSound, soundVolume, transform.position);
+                        if (objectToAttack && objectToAttack.GetComponent<PlayerDamage>())
+                            objectToAttack.GetComponent<PlayerDamage>().ICEDoDamage(damage);
                     }
                 }
                 else

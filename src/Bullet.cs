@@ -113,7 +113,7 @@ public class Bullet : MonoBehaviour {
                 // Head hits are recognised by these bone names only.
                 if (hit.transform.gameObject.name == "Bone.003" || hit.transform.gameObject.name == "Hat_jnt")
                 {
-                    if (multi.health >= 0)
+                    if (multi.health > 0)
                     {
                         float damageMinHead = HeadShotDamageMin;
                         float damageMinBody = BulletDamageMin;
@@ -163,7 +163,7 @@ public class Bullet : MonoBehaviour {
                 }
                 else
                 {                                
-                        if(multi.health >= 0)               
+                        if(multi.health > 0)               
                         {
                         float damageMin3 = AIDamageMin;
                         float damageMinHead = HeadShotDamageMin;
@@ -211,6 +211,10 @@ public class Bullet : MonoBehaviour {
                         }
                 }
                 
+            }
+            else if (doDamage && hit.transform.root.GetComponent<AI>())
+            {
+                hit.transform.root.GetComponent<AI>().ApplyDamage((int)AIDamageMin);
             }
             else if (hit.transform.root.GetComponent<PlayerNetworkController>())
             {

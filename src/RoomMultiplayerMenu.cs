@@ -105,6 +105,7 @@ public class RoomMultiplayerMenu : Photon.PunBehaviour {
 		PhotonNetwork.player.SetCustomProperties(playerProperties);
 
 		if (gameMode == "YouVsBots" && PhotonNetwork.isMasterClient) {
+			aiAlive.RemoveAll(IsDead);
 			for (int i = aiAlive.Count; i < maxAi; i++) {
 				SpawnBot();
 			}
@@ -124,6 +125,7 @@ public class RoomMultiplayerMenu : Photon.PunBehaviour {
 		string character = m_PrefsHandler.GetString("Player" + number, "Player" + number);
 
 		Player = PhotonNetwork.Instantiate("Characters/Team" + number + "/" + character, team.spawnPoint.position, team.spawnPoint.rotation, 0);
+		if (!Player) return;
 
 		PlayerNetworkController controller = Player.GetComponent<PlayerNetworkController>();
 		if (controller) controller.playerTeam = team.teamName;

@@ -194,7 +194,7 @@ public class WeaponManager : MonoBehaviour {
 				if(index!=9)	{
 						StartCoroutine(SwitchWeapons(allWeapons[index].gameObject,allWeapons[index=9].gameObject));
 							index = 9;}
-				}
+				} else { shownowepinroom2 = 40;}
 		}	
 			
 

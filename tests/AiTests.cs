@@ -86,11 +86,20 @@ public class AiTests : EngineTest {
 		Assert.Equal(gunner.bulletsPerSpree, shots.Count);
 		Assert.Contains("ZombieReload", Clips(gunner));
 		Assert.True(Vector3.Distance(gunner.transform.position, player.transform.position) <= 8.01f);
-		Assert.Equal(100 - shots.Count * shots[0].BulletDamageMin, Hp(player));
+		// The strike dealt the walker's damage.
+		Assert.Equal(100 - shots.Count * shots[0].BulletDamageMin - walker.damage, Hp(player));
 
 		// Each shouted once on coming near.
 		Run(3);
 		Assert.Equal(2, Heard("ZombieAggro"));
+
+		// The player's bullet hurts the walker.
+		WeaponScript gun = player.GetComponentInChildren<WeaponManager>().allWeapons[0];
+		gun.errorAngle = 0;
+		gun.firePoint.LookAt(walker.transform);
+		Input.Press(KeyCode.Mouse0);
+		Run(0.1f);
+		Assert.Equal(100 - (int)shots[0].AIDamageMin, walker.health);
 	}
 
 	[Fact]

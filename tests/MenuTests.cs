@@ -216,7 +216,14 @@ public class MenuTests : EngineTest
 	[Fact]
 	public void RoomOfBotsThenTheTeamsPickSpawnsAtItsPoint()
 	{
-		RoomMultiplayerMenu room = InRoom("YouVsBots");
+		// A team button before any room spawns nobody.
+		Menu();
+		RoomMultiplayerMenu room = RoomMultiplayerMenu.instance;
+		room.SpawnPlayer("Team1");
+		Assert.Null(room.Player);
+
+		Command("call ServerChose.eu");
+		Command("call RoomMultiplayerMenu.CreateRoom YouVsBots");
 		PlayerPrefs.SetString("Player2", Characters(2)[1].gameObject.name);
 		Assert.Equal("YouVsBots", room.gameMode);
 		Assert.Equal((string)PhotonNetwork.room.CustomProperties["AllowedWeapons"], RoomMultiplayerMenu.Awooledweops);
@@ -230,6 +237,12 @@ public class MenuTests : EngineTest
 		Assert.Equal("Team2", PhotonNetwork.player.CustomProperties["TeamName"]);
 		Assert.Equal("Team2", room.Player.GetComponent<PlayerNetworkController>().playerTeam);
 		Assert.Contains(room.Player, WaveHumanSpectatorManager.instance.players);
+
+		// A second room after leaving the first brings maxAi bots again.
+		Command("click Disconnect");
+		Command("call ServerChose.eu");
+		Command("call RoomMultiplayerMenu.CreateRoom YouVsBots");
+		Assert.Equal(room.maxAi, room.aiAlive.Count(b => b));
 	}
 
 	[Fact]
