@@ -8,13 +8,16 @@ public class PlayerDamage : Photon.MonoBehaviour {
 	public float currentHp = 100;
 
 	/// <summary>
-	/// In a room only the owner's copy (or a player without a view) takes the damage. At 0 or below the
-	/// player leaves the survivors and is destroyed; a dead player takes no more damage.
+	/// In a room only the owner's copy (or a player without a view) takes the damage: a hit on another
+	/// client's copy is sent on to its owner. At 0 or below the player leaves the survivors and is
+	/// destroyed; a dead player takes no more damage.
 	/// </summary>
 	[PunRPC]
 	public void ApplyDamage(float damage) {
-		if (PhotonNetwork.room != null && photonView && !photonView.isMine)
+		if (PhotonNetwork.room != null && photonView && !photonView.isMine) {
+			photonView.RPC("ApplyDamage", photonView.owner, damage);
 			return;
+		}
 		if (currentHp <= 0)
 			return;
 		currentHp -= damage;

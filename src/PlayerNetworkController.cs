@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Sits on the player's root. Holds the player's team and tells the other clients about each shot
 /// (WeaponSync_Catcher calls the sync methods), so the player's copy there shows the same shot.
-/// The damage is only dealt on the shooter's client.
+/// The damage is only dealt on the shooter's client: the replayed shots hurt nobody.
 /// </summary>
 public class PlayerNetworkController : Photon.MonoBehaviour {
 	public string playerTeam;
@@ -14,6 +14,14 @@ public class PlayerNetworkController : Photon.MonoBehaviour {
 	public GameObject grenadeProjectile;
 	// Shotgun pellets on the copy spread within this angle.
 	public float shotGunErrorAngle = 5f;
+
+	/// <summary>
+	/// A copy takes its team from its owner's TeamName, which the owner's SpawnPlayer sets.
+	/// </summary>
+	void Update() {
+		if (photonView && !photonView.isMine && photonView.owner != null)
+			playerTeam = (string)photonView.owner.CustomProperties["TeamName"];
+	}
 
 	public void syncMachineGun(float errorAngle) {
 		SendShot("RemoteMachineGun", errorAngle);
@@ -43,7 +51,7 @@ public class PlayerNetworkController : Photon.MonoBehaviour {
 	[PunRPC]
 	void RemoteMachineGun(float errorAngle) {
 		if (weaponSync)
-			weaponSync.Shoot(false, errorAngle);
+			weaponSync.Shoot(false, errorAngle).BulletDamageMin = 0;
 	}
 
 	[PunRPC]
@@ -51,7 +59,7 @@ public class PlayerNetworkController : Photon.MonoBehaviour {
 		if (!weaponSync)
 			return;
 		for (int i = 0; i < fractions; i++) {
-			weaponSync.Shoot(false, shotGunErrorAngle);
+			weaponSync.Shoot(false, shotGunErrorAngle).BulletDamageMin = 0;
 		}
 	}
 

@@ -14,15 +14,16 @@ public class WeaponSync : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Spawns one bullet at the fire point, turned by up to errorAngle degrees each way. These
-	/// bullets keep doDamage off: AI bullets hurt players through their own checks, and a replayed
-	/// shot was already scored on the shooter's client.
+	/// Spawns one bullet at the fire point, turned by up to errorAngle degrees each way, and returns
+	/// it. These bullets keep doDamage off: AI bullets hurt players through their own checks, and a
+	/// replayed shot, scored on the shooter's client, also gets no player damage from its caller.
 	/// </summary>
-	public void Shoot(bool firedByAi, float errorAngle) {
+	public Bullet Shoot(bool firedByAi, float errorAngle) {
 		Quaternion spread = Quaternion.Euler(Random.Range(-errorAngle, errorAngle), Random.Range(-errorAngle, errorAngle), 0);
 		GameObject b = Instantiate(bullet, firePoint.position, firePoint.rotation * spread);
 		Bullet bulletScript = b.GetComponent<Bullet>();
 		bulletScript.shooter = transform.root.gameObject;
 		bulletScript.firedByAi = firedByAi;
+		return bulletScript;
 	}
 }

@@ -148,6 +148,7 @@ public class PlayerTests : EngineTest
 		Assert.Equal("", Application.absoluteURL);
 
 		Press(KeyCode.Alpha0, 0.7f);
+		Assert.True(Shown("This Weapon Is Available Only At FULL Game !!!"));
 		Assert.Equal(0, manager.index);
 		Assert.False(manager.allWeapons[9].gameObject.activeSelf);
 		Take(8);
@@ -320,6 +321,11 @@ public class PlayerTests : EngineTest
 		Park(bot, new Vector3(10, 1, 16));
 		GameObject marker = RoomMultiplayerMenu.instance.HitMarker;
 
+		// A bot already at 0 (as after a shell's first killing pellet) counts no second kill.
+		bot.health = 0;
+		Press(KeyCode.Mouse0, 0.2f);
+		Assert.Equal(0, Kills());
+		bot.health = 100;
 		Press(KeyCode.Mouse0, 0.1f);
 		Assert.Equal(100f - bullet.AIDamageMin, bot.health);
 		Assert.True(marker.activeSelf);
@@ -546,5 +552,45 @@ public class PlayerTests : EngineTest
 		Assert.True(player == null);
 		Assert.True(RoomMultiplayerMenu.instance.Player == null);
 		Assert.DoesNotContain(WaveHumanSpectatorManager.instance.players, p => p == player);
+	}
+
+	[Fact]
+	public void HitsOnAnotherClientsCopyGoToItsOwnerAndReplayedShotsHurtNobody()
+	{
+		Match("TDM");
+		PhotonPlayer owner = PhotonNetwork.AddRemotePlayer("Friend");
+		owner.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "TeamName", "Team2" } });
+		GameObject copy = PhotonNetwork.Instantiate("Characters/Team2/Raider", new Vector3(20, 1, 20), Quaternion.identity, 0);
+		copy.GetComponent<PhotonView>().ownerId = owner.ID;
+		copy.GetComponentInChildren<WeaponManager>().gameObject.SetActive(false);
+		WaveHumanSpectatorManager.instance.PlayerSpawned(copy);
+		PlayerDamage damage = copy.GetComponent<PlayerDamage>();
+		GameObject explosion = Resources.Load<GameObject>("Explosion");
+
+		// A blast here: the copy takes its team from its owner, so only another team's copy is hit.
+		Object.Instantiate(explosion, new Vector3(20, 1, 18), Quaternion.identity);
+		EngineLoop.Run(0.1f);
+		Assert.NotEmpty(owner.ReceivedRpcs);
+		Assert.All(owner.ReceivedRpcs, rpc => Assert.StartsWith("ApplyDamage(", rpc));
+		int sent = owner.ReceivedRpcs.Count;
+		owner.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "TeamName", "Team1" } });
+		EngineLoop.Step();
+		Object.Instantiate(explosion, new Vector3(20, 1, 18), Quaternion.identity);
+		EngineLoop.Run(0.1f);
+		Assert.Equal(sent, owner.ReceivedRpcs.Count);
+
+		// A bot's melee on the master.
+		Bot(new Vector3(20, 1, 21.2f)).enabled = true;
+		Until(() => owner.ReceivedRpcs.Count > sent);
+		Assert.Equal(100f, damage.currentHp);
+
+		// The copy replays its owner's shot into the local player: it shows, but hurts nobody.
+		Transform firePoint = copy.GetComponent<PlayerNetworkController>().weaponSync.firePoint;
+		firePoint.position = new Vector3(10, 1.6f, 13);
+		firePoint.rotation = Quaternion.Euler(0, 180, 0);
+		copy.GetPhotonView().RPC("RemoteMachineGun", PhotonTargets.All, 0f);
+		EngineLoop.Run(0.06f);
+		Assert.True(Player.GetComponentInChildren<SpawnProtection>().GetComponent<Renderer>().material.color.a > 0.5f);
+		Assert.Equal(100f, Player.GetComponent<PlayerDamage>().currentHp);
 	}
 }

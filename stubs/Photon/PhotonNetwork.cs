@@ -429,6 +429,24 @@ public static class PhotonNetwork {
 		}
 	}
 
+	/// <summary>An RPC to one player: run here for the local player; a remote entry keeps it in its
+	/// ReceivedRpcs (no code runs for it).</summary>
+	internal static void RPC(PhotonView view, string methodName, PhotonPlayer targetPlayer, object[] parameters) {
+		if (targetPlayer == null) {
+			Debug.LogError("RPC can't be sent to target PhotonPlayer being null! Did not send \"" + methodName + "\" call.");
+			return;
+		}
+		if (!isConnected || currentRoom == null) {
+			RPC(view, methodName, PhotonTargets.All, parameters);
+			return;
+		}
+		if (targetPlayer.IsLocal) {
+			ExecuteRpc(view, methodName, parameters ?? new object[0]);
+		} else {
+			targetPlayer.ReceivedRpcs.Add(methodName + "(" + string.Join(", ", parameters ?? new object[0]) + ")");
+		}
+	}
+
 	static void ExecuteRpc(PhotonView view, string methodName, object[] args) {
 		PhotonMessageInfo info = new PhotonMessageInfo();
 		int receivers = 0;

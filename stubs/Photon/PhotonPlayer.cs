@@ -22,6 +22,9 @@ public class PhotonPlayer {
 
 	public Hashtable CustomProperties { get; } = new Hashtable();
 
+	/// <summary>Host: the RPCs sent to this remote entry, as "Method(arg, ...)".</summary>
+	public System.Collections.Generic.List<string> ReceivedRpcs { get; } = new System.Collections.Generic.List<string>();
+
 	/// <summary>Merges the string keys into CustomProperties (a null value removes its key).</summary>
 	public bool SetCustomProperties(Hashtable propertiesToSet) {
 		if (propertiesToSet == null) {

@@ -30,6 +30,11 @@ public class PhotonView : Photon.MonoBehaviour {
 		get { return ownerId != 0 && PhotonPlayer.Find(ownerId) != null; }
 	}
 
+	/// <summary>The owning player; null for a scene view or an owner who left.</summary>
+	public PhotonPlayer owner {
+		get { return PhotonPlayer.Find(ownerId); }
+	}
+
 	/// <summary>Owned by the local player, or a view without an active owner while we are master.</summary>
 	public bool isMine {
 		get { return ownerId == PhotonNetwork.player.ID || (!isOwnerActive && PhotonNetwork.isMasterClient); }
@@ -59,6 +64,12 @@ public class PhotonView : Photon.MonoBehaviour {
 	/// includes the local client (All*, MasterClient while we are master); Others reach nobody.</summary>
 	public void RPC(string methodName, PhotonTargets target, params object[] parameters) {
 		PhotonNetwork.RPC(this, methodName, target, parameters);
+	}
+
+	/// <summary>Runs the [PunRPC] method here when targetPlayer is the local player; a remote entry
+	/// only records the call.</summary>
+	public void RPC(string methodName, PhotonPlayer targetPlayer, params object[] parameters) {
+		PhotonNetwork.RPC(this, methodName, targetPlayer, parameters);
 	}
 
 	public override string ToString() {
