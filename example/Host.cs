@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
@@ -98,24 +99,47 @@ public static class Host
 		return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
 	}
 
-	// A uGUI Button on an active object of that name, or an IMGUI button by its label: a mouse down
-	// in its rect where it is on screen, else the next button drawn with that label.
+	// An active object by name, or "name#n": the n-th active object of that name in show's order.
+	static GameObject Find(string name)
+	{
+		int hash = name.LastIndexOf('#');
+		if (hash < 0 || !int.TryParse(name.Substring(hash + 1), out int n)) return GameObject.Find(name);
+		return Objects().Where(g => g.name == name.Substring(0, hash)).ElementAtOrDefault(n - 1)
+			?? throw new ArgumentException("no active " + name);
+	}
+
+	// Active objects, each followed by its children, siblings by name (same names in sibling order).
+	static IEnumerable<GameObject> Objects()
+	{
+		return Walk(Object.FindObjectsOfType<Transform>().Where(t => !t.parent));
+	}
+
+	static IEnumerable<GameObject> Walk(IEnumerable<Transform> level)
+	{
+		return level.OrderBy(t => t.name).SelectMany(t => new[] { t.gameObject }.Concat(Walk(t.Cast<Transform>().Where(c => c.gameObject.activeInHierarchy))));
+	}
+
+	// A uGUI Button on an active object of that name (its pointer-down handlers are pressed too), or
+	// an IMGUI button by its label: a mouse down in its rect where it is on screen, else the next
+	// button drawn with that label.
 	static void Click(string label)
 	{
-		GameObject go = GameObject.Find(label);
+		GameObject go = Find(label);
 		Button button = go ? go.GetComponent<Button>() : null;
+		IPointerDownHandler[] pressed = go ? go.GetComponents<IPointerDownHandler>() : new IPointerDownHandler[0];
+		foreach (IPointerDownHandler handler in pressed) handler.OnPointerDown(new PointerEventData(null));
 		IMGUIHost.Item drawn = IMGUIHost.Drawn.FirstOrDefault(i => i.Kind == "Button" && i.Text == label);
 		if (button) {
 			if (button.IsInteractable()) button.onClick.Invoke();
 		}
 		else if (drawn != null) IMGUIHost.QueueMouseDown(new Vector2(drawn.Rect.x + drawn.Rect.width / 2, drawn.Rect.y + drawn.Rect.height / 2));
-		else IMGUIHost.Click(label);
+		else if (pressed.Length == 0) IMGUIHost.Click(label);
 	}
 
 	static void Set(string arg)
 	{
 		string[] a = arg.Split(new[] { ' ' }, 2);
-		GameObject go = GameObject.Find(a[0]) ?? throw new ArgumentException("no active " + a[0]);
+		GameObject go = Find(a[0]) ?? throw new ArgumentException("no active " + a[0]);
 		string value = a.Length > 1 ? a[1].Trim('"') : "";
 		InputField field = go.GetComponent<InputField>();
 		if (field) field.text = value;
@@ -127,7 +151,7 @@ public static class Host
 	public static string Show()
 	{
 		var sb = new StringBuilder();
-		foreach (GameObject go in Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).OrderBy(g => Path(g))) {
+		foreach (GameObject go in Objects()) {
 			var details = new List<string>();
 			foreach (Component c in go.GetComponents<Component>()) {
 				if (c is Text text) details.Add("\"" + text.text + "\"");
@@ -136,6 +160,7 @@ public static class Host
 				else if (c is PlayerDamage damage) details.Add("hp " + damage.currentHp);
 				else if (c is MultiplayerAi bot) details.Add("health " + bot.health);
 				else if (c is AI enemy) details.Add("health " + enemy.health);
+				else if (c is Image image && image.sprite) details.Add("sprite " + image.sprite.name);
 			}
 			sb.AppendLine(Path(go) + (details.Count > 0 ? "  " + string.Join("  ", details) : ""));
 		}
@@ -156,6 +181,8 @@ public static class Host
 			foreach (string text in drawn) sb.AppendLine("  " + text);
 			lastDrawn = drawn;
 		}
+		foreach (string label in IMGUIHost.Dropped) sb.AppendLine("  click " + label + ": no button took it, dropped");
+		IMGUIHost.Dropped.Clear();
 		// Debug output and opened URLs are printed by the engine stand-in as they happen.
 		Debug.Output.Clear();
 		Application.OpenedUrls.Clear();

@@ -371,6 +371,10 @@ namespace UnityEngine {
 		/// <summary>What the last frame's Repaint pass drew, in drawing order.</summary>
 		public static readonly List<Item> Drawn = new List<Item>();
 
+		/// <summary>Labels clicked that no button took in the frame after the click: dropped, for the
+		/// host to report (it clears the list).</summary>
+		public static readonly List<string> Dropped = new List<string>();
+
 		static readonly List<Event> queue = new List<Event>();
 		static readonly List<string> clicks = new List<string>();
 		static bool recording;
@@ -383,11 +387,12 @@ namespace UnityEngine {
 			Drawn.Clear();
 			queue.Clear();
 			clicks.Clear();
+			Dropped.Clear();
 			recording = false;
 		}
 
-		/// <summary>The next GUI.Button drawn with this text (a texture button: the texture's name)
-		/// returns true once. Also queues an event pass so the click is handled before the Repaint.</summary>
+		/// <summary>The next frame's GUI.Button drawn with this text (a texture button: the texture's
+		/// name) returns true once. Also queues an event pass so the click is handled before the Repaint.</summary>
 		public static void Click(string label) {
 			clicks.Add(label ?? "");
 			queue.Add(new Event { type = EventType.Layout });
@@ -402,7 +407,8 @@ namespace UnityEngine {
 			queue.Add(new Event { type = EventType.MouseDown, screenMousePosition = position });
 		}
 
-		/// <summary>One frame of OnGUI: one pass per queued event, then the recorded Repaint pass.</summary>
+		/// <summary>One frame of OnGUI: one pass per queued event, then the recorded Repaint pass; a
+		/// click no button took is dropped.</summary>
 		public static void RunFrame(Action callAllOnGUI) {
 			Drawn.Clear();
 			List<Event> events = new List<Event>(queue);
@@ -410,6 +416,8 @@ namespace UnityEngine {
 			foreach (Event e in events)
 				RunPass(e, false, callAllOnGUI);
 			RunPass(new Event { type = EventType.Repaint }, true, callAllOnGUI);
+			Dropped.AddRange(clicks);
+			clicks.Clear();
 		}
 
 		static void RunPass(Event e, bool record, Action callAllOnGUI) {
