@@ -161,6 +161,7 @@ public static class Host
 				else if (c is MultiplayerAi bot) details.Add("health " + bot.health);
 				else if (c is AI enemy) details.Add("health " + enemy.health);
 				else if (c is Image image && image.sprite) details.Add("sprite " + image.sprite.name);
+				else if (c is AudioSource audio && audio.isPlaying) details.Add("playing " + audio.clip.name);
 			}
 			sb.AppendLine(Path(go) + (details.Count > 0 ? "  " + string.Join("  ", details) : ""));
 		}

@@ -84,6 +84,16 @@ public static partial class Scenes
 			Prefabs.Make("WaveSpawn" + (++spawns), null, p).tag = "waveSpawn";
 		waveSurvival.SetActive(true);
 
+		// A low kerb where a grenade thrown from the spawn lands, a light piece of rubble at its foot.
+		Prefabs.Box(Prefabs.Make("Kerb", null, new Vector3(10, 0.25f, 23)), Vector3.zero, new Vector3(3, 0.5f, 0.6f));
+		var debris = Prefabs.Make("Debris", null, new Vector3(10, 0.15f, 22.4f), false);
+		Prefabs.Box(debris, Vector3.zero, new Vector3(0.3f, 0.3f, 0.3f));
+		debris.AddComponent<Rigidbody>().mass = 0.1f;
+		var rubble = debris.AddComponent<DebrisScript>();
+		rubble.audioSource = debris.AddComponent<AudioSource>();
+		rubble.debrisSounds = new[] { Art.Sound("DebrisHit1", 1.5f), Art.Sound("DebrisHit2", 1.5f) };
+		debris.SetActive(true);
+
 		Object.Instantiate(Resources.Load<GameObject>("Items/" + Prefabs.ItemWeapon), new Vector3(13, 0.5f, 10), Quaternion.identity);
 		room.SpawnPlayer(room.team_1.teamName);
 	}

@@ -127,7 +127,7 @@ public static class Prefabs
 		explosion.AddComponent<ParticleSystem>();
 		explosion.AddComponent<AudioSource>();
 		explosion.AddComponent<PlayRandomSound>().audioClips = new[] { Art.Sound("Explosion", 1.5f) };
-		explosion.AddComponent<ExplosionDamage>();
+		explosion.AddComponent<ExplosionDamage>().explosionPower = 500f;
 		return explosion;
 	}
 

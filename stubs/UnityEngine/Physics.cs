@@ -327,6 +327,7 @@ namespace UnityEngine {
 	/// trigger sends OnTriggerEnter (and OnTriggerExit on leaving).</summary>
 	public class Rigidbody : Component {
 		public Vector3 velocity;
+		public float mass = 1f;
 		public bool useGravity = true;
 		Vector3 pendingAcceleration;
 		List<Collider> touching = new List<Collider>();
@@ -334,8 +335,9 @@ namespace UnityEngine {
 
 		const float Skin = 1e-3f;
 
-		// Every body's mass is 1.
+		// A force or an impulse moves a light body more: it is divided by the mass.
 		public void AddForce(Vector3 force, ForceMode mode) {
+			if (mode == ForceMode.Force || mode == ForceMode.Impulse) force = Physics.Mul(force, 1f / mass);
 			switch (mode) {
 			case ForceMode.Force:
 			case ForceMode.Acceleration: pendingAcceleration += force; break;
