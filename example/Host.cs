@@ -162,6 +162,7 @@ public static class Host
 				else if (c is AI enemy) details.Add("health " + enemy.health);
 				else if (c is Image image && image.sprite) details.Add("sprite " + image.sprite.name);
 				else if (c is AudioSource audio && audio.isPlaying) details.Add("playing " + audio.clip.name);
+				else if (c is FloatingImage && go.GetComponent<CanvasRenderer>().GetAlpha() > 0) details.Add("at " + go.transform.position);
 			}
 			sb.AppendLine(Path(go) + (details.Count > 0 ? "  " + string.Join("  ", details) : ""));
 		}

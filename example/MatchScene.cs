@@ -29,6 +29,11 @@ public static partial class Scenes
 		};
 		room.gameObject.SetActive(true);
 
+		// A press control (PressHandler1) that puts the player into team 1, as the lobby's team button does.
+		var respawn = Prefabs.Make("Respawn", canvas, Vector3.zero);
+		respawn.AddComponent<Image>();
+		respawn.AddComponent<PressHandler1>().OnPress.AddListener(() => room.SpawnPlayer(room.team_1.teamName));
+
 		PhotonNetwork.ConnectUsingSettings("1.0");
 		room.CreateRoom(gameMode);
 

@@ -14,8 +14,9 @@ public static partial class Scenes
 		Prefabs.Register();
 		SceneManager.SetActiveScene(1, "Menu");
 
-		GameObject camera = Prefabs.Make("Main Camera", null, Vector3.zero, false);
-		camera.tag = "MainCamera";
+		// The menu's camera is not the main one: the bots' markers (FloatingImage) stay hidden here, as
+		// before a player is spawned they would look for the missing player.
+		GameObject camera = Prefabs.Make("Menu Camera", null, Vector3.zero, false);
 		camera.AddComponent<Camera>();
 
 		// The max-AI picker reads the room menu's instance in Awake: the room menu wakes first.

@@ -2,20 +2,23 @@
 //   Characters/Team1..3/<name>  the players (two each and "Example"): Soldier, Ranger / Raider, Scout /
 //                               Ghoul, Stalker
 //   Bots/Bot                    the YouVsBots bot (RoomMultiplayerMenu.botPrefab): a networked zombie
+//                               with a marker (FloatingImage) showing its name while it sees the player
 //   Zombie, ZombieGunner        Survival's zombie kinds (loaded by their names at the root)
 //   WaveAI/NORMAL/Zombie, WaveAI/NORMAL/ZombieGunner   Wave Survival's kinds (m_WaveManager)
 //   ZombieRagdoll               what a dead zombie turns into (loaded by its name at the root)
 //   Enemies/Walker, Enemies/Gunner   single-player enemies (AI)
 //   Bullet, Grenade, Explosion, Ground (the bullet's impact on objects tagged "Ground"),
 //   Items/Assault Rifle         a WeaponItem (the weapon of that name waits in each player's WeaponManager)
-// Layout: a character's pivot is the middle of its body (CharacterController center 0, height 2, so it
-// stands at y = 1) and bots stand at the same height. The controller box on the root (tagged "Player")
-// meets the AI's line of sight at pivot height; the hit boxes above and below it (tagged "Capsule",
-// with HitBox) stick out of it, so bullets fired at a player's body hit them; fire points sit inside
-// their owner's boxes, where rays do not hit them.
+// Layout: a character's pivot is the middle of its body (it stands at y = 1) and bots stand at the same
+// height. Its CharacterController covers the legs up to just above the pivot (height 1.1, center
+// -0.45): that box on the root (tagged "Player") meets the AI's line of sight at pivot height, and the
+// point a bot's marker looks at (position + height - 0.2) lies in the upper hit box. The hit boxes
+// (tagged "Capsule", with HitBox) stick out of it, so bullets fired at a player's body hit them; fire
+// points sit inside their owner's boxes, where rays do not hit them.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.AI;
+using UnityEngine.UI;
 
 public static class Prefabs
 {
@@ -44,7 +47,7 @@ public static class Prefabs
 				Resources.Register("Characters/Team" + team + "/Example", Character("Example", team, bullet, grenade));
 			}
 
-			Resources.Register("Bots/Bot", Bot("Bot", false, bullet, ragdoll));
+			Resources.Register("Bots/Bot", Marked(Bot("Bot", false, bullet, ragdoll)));
 			GameObject zombie = Bot("Zombie", false, bullet, ragdoll), gunner = Bot("ZombieGunner", true, bullet, ragdoll);
 			Resources.Register(zombie.name, zombie);
 			Resources.Register(gunner.name, gunner);
@@ -162,7 +165,8 @@ public static class Prefabs
 		root.tag = "Player";
 		root.AddComponent<PhotonView>();
 		var controller = root.AddComponent<CharacterController>();
-		controller.height = 2f;
+		controller.height = 1.1f;
+		controller.center = new Vector3(0, -0.45f, 0);
 		controller.radius = 0.4f;
 		root.AddComponent<FPScontroller>();
 		root.AddComponent<PlayerDamage>();
@@ -361,6 +365,19 @@ public static class Prefabs
 		ai.attackSounds = new[] { Art.Sound("ZombieAttack1", 0.5f), Art.Sound("ZombieAttack2", 0.5f) };
 		ai.aggroSounds = new[] { Art.Sound("ZombieAggro1"), Art.Sound("ZombieAggro2") };
 		return root;
+	}
+
+	// A label over the bot that FloatingImage moves onto the canvas and shows while the bot sees the player.
+	static GameObject Marked(GameObject bot)
+	{
+		var marker = Make("Marker", bot, Vector3.zero);
+		marker.AddComponent<CanvasRenderer>();
+		var floating = marker.AddComponent<FloatingImage>();
+		floating.anchorGo = bot;
+		floating.offset = new Vector3(0, 1.2f, 0);
+		floating.DontShowWhenBlocked = true;
+		Make("Label", marker, Vector3.zero).AddComponent<Text>().text = bot.name;
+		return bot;
 	}
 
 	static GameObject Enemy(string name, bool gunner, GameObject bullet, GameObject ragdoll)
