@@ -29,6 +29,11 @@ public static partial class Scenes
 		};
 		room.gameObject.SetActive(true);
 
+		// A press control (PressHandler1) that puts the player into team 1, as the lobby's team button does.
+		var respawn = Prefabs.Make("Respawn", canvas, Vector3.zero);
+		respawn.AddComponent<Image>();
+		respawn.AddComponent<PressHandler1>().OnPress.AddListener(() => room.SpawnPlayer(room.team_1.teamName));
+
 		PhotonNetwork.ConnectUsingSettings("1.0");
 		room.CreateRoom(gameMode);
 
@@ -83,6 +88,16 @@ public static partial class Scenes
 		foreach (Vector3 p in new[] { new Vector3(10, 1, 35), new Vector3(15, 1, 40), new Vector3(5, 1, 38) })
 			Prefabs.Make("WaveSpawn" + (++spawns), null, p).tag = "waveSpawn";
 		waveSurvival.SetActive(true);
+
+		// A low kerb where a grenade thrown from the spawn lands, a light piece of rubble at its foot.
+		Prefabs.Box(Prefabs.Make("Kerb", null, new Vector3(10, 0.25f, 23)), Vector3.zero, new Vector3(3, 0.5f, 0.6f));
+		var debris = Prefabs.Make("Debris", null, new Vector3(10, 0.15f, 22.4f), false);
+		Prefabs.Box(debris, Vector3.zero, new Vector3(0.3f, 0.3f, 0.3f));
+		debris.AddComponent<Rigidbody>().mass = 0.1f;
+		var rubble = debris.AddComponent<DebrisScript>();
+		rubble.audioSource = debris.AddComponent<AudioSource>();
+		rubble.debrisSounds = new[] { Art.Sound("DebrisHit1", 1.5f), Art.Sound("DebrisHit2", 1.5f) };
+		debris.SetActive(true);
 
 		Object.Instantiate(Resources.Load<GameObject>("Items/" + Prefabs.ItemWeapon), new Vector3(13, 0.5f, 10), Quaternion.identity);
 		room.SpawnPlayer(room.team_1.teamName);
