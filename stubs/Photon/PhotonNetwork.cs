@@ -429,22 +429,17 @@ public static class PhotonNetwork {
 		}
 	}
 
-	/// <summary>An RPC to one player: run here for the local player; a remote entry keeps it in its
-	/// ReceivedRpcs (no code runs for it).</summary>
+	/// <summary>An RPC to one player: the local one is reached as All targets are; a remote entry in the
+	/// room keeps it in its ReceivedRpcs and, as with Others, no code runs for it.</summary>
 	internal static void RPC(PhotonView view, string methodName, PhotonPlayer targetPlayer, object[] parameters) {
 		if (targetPlayer == null) {
 			Debug.LogError("RPC can't be sent to target PhotonPlayer being null! Did not send \"" + methodName + "\" call.");
 			return;
 		}
-		if (!isConnected || currentRoom == null) {
-			RPC(view, methodName, PhotonTargets.All, parameters);
-			return;
-		}
-		if (targetPlayer.IsLocal) {
-			ExecuteRpc(view, methodName, parameters ?? new object[0]);
-		} else {
+		if (!targetPlayer.IsLocal && currentRoom != null) {
 			targetPlayer.ReceivedRpcs.Add(methodName + "(" + string.Join(", ", parameters ?? new object[0]) + ")");
 		}
+		RPC(view, methodName, targetPlayer.IsLocal ? PhotonTargets.All : PhotonTargets.Others, parameters);
 	}
 
 	static void ExecuteRpc(PhotonView view, string methodName, object[] args) {

@@ -27,7 +27,7 @@ public class PhotonView : Photon.MonoBehaviour {
 	public int viewID { get; internal set; }
 
 	public bool isOwnerActive {
-		get { return ownerId != 0 && PhotonPlayer.Find(ownerId) != null; }
+		get { return owner != null; }
 	}
 
 	/// <summary>The owning player; null for a scene view or an owner who left.</summary>
