@@ -225,7 +225,7 @@ public class MultiplayerWaveManager : Photon.PunBehaviour
         survivorsAliveText.text = "Survivors alive: " + WaveHumanSpectatorManager.instance.players.Count;
         killsText.text = "Kills: " + PhotonNetwork.player.CustomProperties["Kills"];
 
-        if (Math.Round(PhotonNetwork.time) == 0 || PhotonNetwork.room.CustomProperties["GameMode"].ToString() != "Survival") return;
+        if (Math.Round(PhotonNetwork.time) == 0 || PhotonNetwork.room.CustomProperties["GameMode"].ToString() != "Survival" || zombieWaves.Count == 0) return;
         
         #region CountdownStartingNextWave
         //Wait for countdown until actually starting wave
@@ -401,7 +401,7 @@ public class MultiplayerWaveManager : Photon.PunBehaviour
 
 
         aiRemainingText.text = "Ai remaining: " + aiRemaining;
-        currentWaveText.text = "Wave#: " + currentWave + "/" + zombieWaves.Count;
+        currentWaveText.text = "Wave#: " + currentWave + "/" + (PhotonNetwork.isMasterClient ? currentWave + zombieWaves.Count - 1 : zombieWaves.Count);
 
         #endregion
     }

@@ -115,6 +115,7 @@ public class WaveTests : EngineTest {
 		Run(1.5f);
 		Assert.Equal(starts + 1, Heard(m.startWaveSound));
 		Assert.Equal(0, Heard(m.WaveMultiplayerWinSound));
+		Assert.Equal("Wave#: 2/2", m.currentWaveText.text);
 
 		Input.Hold(KeyCode.Mouse0);
 		RunUntil(() => m.aiAlive.Count == 0, 5f);
@@ -124,6 +125,9 @@ public class WaveTests : EngineTest {
 		Assert.Equal(1, Heard(m.WaveMultiplayerWinSound));
 		Assert.Empty(m.zombieWaves);
 		Assert.False(m.timeBetweenWavesCountdownText.gameObject.activeSelf);
+		Assert.Equal("Wave#: 2/2", m.currentWaveText.text);
+		Assert.Equal("Ai remaining: 0", m.aiRemainingText.text);
+		Assert.DoesNotContain(Debug.Output, line => line.StartsWith("Error"));
 	}
 
 	[Fact]
