@@ -188,7 +188,7 @@ public class AiTests : EngineTest {
 		Run(1);
 		Assert.Null(walker.GetComponent<AI>());
 		Assert.Equal(new Vector3(10, 1, 14), walker.transform.position);
-		Assert.DoesNotContain(Debug.Output, line => line.StartsWith("Error"));
+		NoErrors();
 	}
 
 	[Fact]

@@ -17,4 +17,10 @@ public abstract class EngineTest : IDisposable
 	{
 		EngineLoop.Reset();
 	}
+
+	/// <summary>Nothing the run logged is an error.</summary>
+	protected static void NoErrors()
+	{
+		Assert.DoesNotContain(Debug.Output, l => l.StartsWith("Error"));
+	}
 }

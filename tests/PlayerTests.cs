@@ -59,8 +59,6 @@ public class PlayerTests : EngineTest
 
 	static int Kills() { return (int)PhotonNetwork.player.CustomProperties["Kills"]; }
 
-	static void NoErrors() { Assert.DoesNotContain(Debug.Output, l => l.StartsWith("Error")); }
-
 	// Holds a bot still at a spot (null: far off the line of fire).
 	static MultiplayerAi Park(MultiplayerAi bot, Vector3? at)
 	{

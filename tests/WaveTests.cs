@@ -127,7 +127,7 @@ public class WaveTests : EngineTest {
 		Assert.False(m.timeBetweenWavesCountdownText.gameObject.activeSelf);
 		Assert.Equal("Wave#: 2/2", m.currentWaveText.text);
 		Assert.Equal("Ai remaining: 0", m.aiRemainingText.text);
-		Assert.DoesNotContain(Debug.Output, line => line.StartsWith("Error"));
+		NoErrors();
 	}
 
 	[Fact]
@@ -280,7 +280,7 @@ public class WaveTests : EngineTest {
 		w.WaveList[0].Folder = ",WALKERS,,GUNNERS,";
 		RunUntil(() => w.CurrentSpawnAmount == 8);
 		Run(0.1f);
-		Assert.DoesNotContain(Debug.Output, line => line.StartsWith("Error"));
+		NoErrors();
 		Assert.Equal(new[] { "Zombie(Clone)", "ZombieGunner(Clone)" }, Zombies().Select(z => z.name).Distinct().OrderBy(n => n));
 		Assert.Equal(8, Zombies().Count);
 	}
