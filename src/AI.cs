@@ -134,9 +134,9 @@ public class AI : MonoBehaviour
             // below it.
             rot.x = 0;
             rot.z = 0; //only Y
-            // angularSpeed times deltaTime is used as the Slerp fraction; any value of 1 or more
-            // snaps straight to the target rotation.
-            transform.rotation = Quaternion.Slerp(transform.rotation, rot, navMeshAgent.angularSpeed * Time.deltaTime);
+            // The Slerp fraction is this frame's turn (angularSpeed degrees a second) over the angle
+            // left (at least 1 degree), so the enemy turns at the agent's angular speed.
+            transform.rotation = Quaternion.Slerp(transform.rotation, rot, navMeshAgent.angularSpeed * Time.deltaTime / Mathf.Max(1f, Vector3.Angle(transform.forward, rot * Vector3.forward)));
         }
 
         //Locomotion
@@ -217,7 +217,7 @@ public class AI : MonoBehaviour
         Quaternion rot = Quaternion.LookRotation(navMeshAgent.steeringTarget - transform.position);
         rot.x = 0;
         rot.z = 0; //only Y
-        transform.rotation = Quaternion.Slerp(transform.rotation, rot, navMeshAgent.angularSpeed * Time.deltaTime);
+        transform.rotation = Quaternion.Slerp(transform.rotation, rot, navMeshAgent.angularSpeed * Time.deltaTime / Mathf.Max(1f, Vector3.Angle(transform.forward, rot * Vector3.forward)));
 
         if (!objectToAttack)
         {
@@ -397,16 +397,16 @@ public class AI : MonoBehaviour
 
     IEnumerator ToggleAttack()
     {
-        yield return new WaitForSeconds(GetClip("Attack").animationClip.length + 0.1f);
+        yield return new WaitForSeconds(attackClip.animationClip.length + 0.1f);
         isAttacking = false;
     }
 
     public static void RandomPointOnNavMesh(Vector3 center, float range, out Vector3 result)
     {
         NavMeshHit hit;
-        // Samples within 1 unit of a random point on a sphere of the given radius; if nothing is
-        // found the result is the hit's default position.
-        NavMesh.SamplePosition(center + Random.onUnitSphere.normalized * range, out hit, 1, -1);
+        // Samples within 1 unit of a random point on a level circle of the given radius; if nothing
+        // is found the result is the hit's default position.
+        NavMesh.SamplePosition(center + Vector3.Scale(Random.onUnitSphere, new Vector3(1, 0, 1)).normalized * range, out hit, 1, -1);
         result = hit.position;
     }
 
@@ -414,9 +414,9 @@ public class AI : MonoBehaviour
     {
         if (id == "Attack")
         {
-            // A new attack clip is drawn on every call, while walk and run clips are chosen once
-            // and then reused.
-            var attackClip = attackClips[UnityEngine.Random.Range(0, attackClips.Length)];
+            // A new attack clip is drawn on every call and kept for ToggleAttack, while walk and
+            // run clips are chosen once and then reused.
+            attackClip = attackClips[UnityEngine.Random.Range(0, attackClips.Length)];
             secondsToDoAttack = attackClip.secondsToDoAttack;
             return attackClip;
         }
@@ -446,13 +446,14 @@ public class AI : MonoBehaviour
 
     WalkClip walkClip;
     WalkClip runClip;
+    AttackClip attackClip;
     void CrossFade(string clipName)
     {
-        // Each GetClip("Attack") call redraws the clip, so these four lines may refer to different
-        // attack clips.
-        animation[GetClip(clipName).animationClip.name].wrapMode = GetClip(clipName).wrapMode;
-        animation[GetClip(clipName).animationClip.name].speed = GetClip(clipName).speed;
-        animation.CrossFade(GetClip(clipName).animationClip.name);
+        // One GetClip call, since each GetClip("Attack") redraws the clip.
+        Clip clip = GetClip(clipName);
+        animation[clip.animationClip.name].wrapMode = clip.wrapMode;
+        animation[clip.animationClip.name].speed = clip.speed;
+        animation.CrossFade(clip.animationClip.name);
     }
 
     public AudioClip hitReactSound;
@@ -476,7 +477,7 @@ public class AI : MonoBehaviour
             return;
         }
 
-        // With state nul Update runs neither branch until WaitForReact restores Idle.
+        // With state nul Update runs neither branch until WaitForReact restores Attack or Idle.
         state = States.nul; //turn off AI temporarily.
 
         animation.Stop(); //stop any movement
@@ -497,10 +498,11 @@ public class AI : MonoBehaviour
     States prevStat;
     IEnumerator WaitForReact()
     {
-        // Waits out the React clip scaled by its speed before resuming in Idle.
+        // Waits out the React clip scaled by its speed, then resumes the attack on its target, or
+        // Idle without one.
         yield return new WaitForSeconds(GetClip("React").animationClip.length / GetClip("React").speed); //wait
 
-        state = States.Idle;
+        state = objectToAttack ? States.Attack : States.Idle;
         navMeshAgent.isStopped = false;
     }
 

@@ -52,6 +52,7 @@ public class MultiplayerAi : Photon.MonoBehaviour
     public WalkClip[] walkClips;
 
     public AttackClip[] attackClips;
+    private AttackClip attackClip;
 
     private float secondsToDoAttack;
 
@@ -87,8 +88,8 @@ public class MultiplayerAi : Photon.MonoBehaviour
 
         if (PhotonNetwork.isMasterClient)
         {
-            int attackSoundIndex = UnityEngine.Random.Range(0, attackSounds.Length - 1);
-            int aggroSoundIndex = UnityEngine.Random.Range(0, aggroSounds.Length - 1);
+            int attackSoundIndex = UnityEngine.Random.Range(0, attackSounds.Length);
+            int aggroSoundIndex = UnityEngine.Random.Range(0, aggroSounds.Length);
             photonView.RPC("SetAttackSound", PhotonTargets.AllBuffered, attackSoundIndex);
             photonView.RPC("SetAggroSound", PhotonTargets.AllBuffered, aggroSoundIndex);
         }
@@ -99,7 +100,7 @@ public class MultiplayerAi : Photon.MonoBehaviour
     {
         if (i >= attackSounds.Length)
         {
-            attackSound = attackSounds[UnityEngine.Random.Range(0, attackSounds.Length - 1)];
+            attackSound = attackSounds[UnityEngine.Random.Range(0, attackSounds.Length)];
         }
         else
         {
@@ -112,7 +113,7 @@ public class MultiplayerAi : Photon.MonoBehaviour
     {
         if (i >= aggroSounds.Length)
         {
-            aggroSound = aggroSounds[UnityEngine.Random.Range(0, aggroSounds.Length - 1)];
+            aggroSound = aggroSounds[UnityEngine.Random.Range(0, aggroSounds.Length)];
         }
         else
         {
@@ -163,7 +164,7 @@ public class MultiplayerAi : Photon.MonoBehaviour
             rotation.z = 0;
 
             transform.rotation = Quaternion.Slerp(transform.rotation, rotation,
-                navMeshAgent.angularSpeed * Time.deltaTime);
+                navMeshAgent.angularSpeed * Time.deltaTime / Mathf.Max(1f, Vector3.Angle(transform.forward, rotation * Vector3.forward)));
         }
         
         if (navMeshAgent.remainingDistance > navMeshAgent.stoppingDistance)
@@ -202,10 +203,9 @@ public class MultiplayerAi : Photon.MonoBehaviour
                     if (distanceClosest > distancePlayer)
                     {
                         closest = player;
-                        break;
                     }
                 }
-                else
+                else if (player != null)
                 {
                     closest = player;
                 }
@@ -293,7 +293,7 @@ public class MultiplayerAi : Photon.MonoBehaviour
             rotation.z = 0;
 
             transform.rotation = Quaternion.Slerp(transform.rotation, rotation,
-                navMeshAgent.angularSpeed * Time.deltaTime);
+                navMeshAgent.angularSpeed * Time.deltaTime / Mathf.Max(1f, Vector3.Angle(transform.forward, rotation * Vector3.forward)));
         }
 
         if (!objectToAttack)
@@ -385,7 +385,7 @@ public class MultiplayerAi : Photon.MonoBehaviour
                     currentGun.firePoint.position + dirWithHeight * (navMeshAgent.stoppingDistance + 1),
                     Color.green);
 
-                if (Vector3.Angle(new Vector3(transform.position.x, transform.position.y, 0), new Vector3(objectToAttack.transform.position.x, objectToAttack.transform.position.y, 0)) <= 90 && hit.transform &&
+                if (Vector3.Angle(transform.forward, objectToAttack.transform.position - transform.position) <= 90 && hit.transform &&
                     hit.transform.root.transform.GetComponent<PlayerDamage>())
                 {
                     navMeshAgent.isStopped = true;
@@ -616,7 +616,7 @@ public class MultiplayerAi : Photon.MonoBehaviour
 
     IEnumerator ToggleAttack()
     {
-        yield return new WaitForSeconds(GetClip("Attack").animationClip.length + 0.1f);
+        yield return new WaitForSeconds(attackClip.animationClip.length + 0.1f);
         isAttacking = false;
     }
 
@@ -660,16 +660,16 @@ public class MultiplayerAi : Photon.MonoBehaviour
     {
         if (id == "Attack")
         {
-            var clip = attackClips[UnityEngine.Random.Range(0, attackClips.Length)];
+            attackClip = attackClips[UnityEngine.Random.Range(0, attackClips.Length)];
             
-            secondsToDoAttack = clip.secondsToDoAttack;
-            return clip;
+            secondsToDoAttack = attackClip.secondsToDoAttack;
+            return attackClip;
         }
         if (id == "Walk")
         {
             if (walkClip == null)
             {
-                walkClip = walkClips[UnityEngine.Random.Range(0, walkClips.Length - 1)];
+                walkClip = walkClips[UnityEngine.Random.Range(0, walkClips.Length)];
                 defaultSpeed = walkClip.walkSpeed;
             }
             return walkClip;
@@ -871,7 +871,7 @@ public class MultiplayerAi : Photon.MonoBehaviour
     public static void RandomPointOnNavMesh(Vector3 center, float range, out Vector3 result)
     {
         NavMeshHit hit;
-        NavMesh.SamplePosition(center + UnityEngine.Random.onUnitSphere.normalized*range, out hit, 1f, NavMesh.AllAreas);
+        NavMesh.SamplePosition(center + Vector3.Scale(UnityEngine.Random.onUnitSphere, new Vector3(1, 0, 1)).normalized*range, out hit, 1f, NavMesh.AllAreas);
         result = hit.position;
     }
 }

@@ -107,6 +107,7 @@ public class AiTests : EngineTest {
 		Scenes.Build("single", "SpClearArea");
 		AI walker = Near<AI>(new Vector3(10, 1, 24));
 		OnlyEnemies(walker);
+		walker.distanceToNextPatrolPoint = 5; // short legs keep it within its aggro radius
 		GameObject wall = Wall(new Vector3(10, 2, 12), new Vector3(60, 4, 1));
 		var destinations = new HashSet<Vector3>();
 		NavMeshAgent agent = walker.GetComponent<NavMeshAgent>();
@@ -182,6 +183,32 @@ public class AiTests : EngineTest {
 	}
 
 	[Fact]
+	public void EnemyShotFromAfarGoesForTheShooterOnceItHasReacted() {
+		Scenes.Build("single", "SpClearArea");
+		AI walker = Near<AI>(new Vector3(60, 1, 60));
+		OnlyEnemies(walker);
+		// Beyond its aggro radius: the hit alone sets it on the player, after the react clip.
+		walker.ApplyDamage(10);
+		Run(0.6f);
+		Assert.Equal(AI.States.Attack, walker.state);
+	}
+
+	[Fact]
+	public void EnemyWithSeveralAttackClipsPlaysEachWithItsOwnSettings() {
+		Scenes.Build("single", "SpWave");
+		AI walker = Near<AI>(new Vector3(10, 1, 24));
+		OnlyEnemies(walker);
+		Animation animation = walker.GetComponentInChildren<Animation>();
+		walker.attackClips = new[] { 0.5f, 2f, 3f }.Select(s => new AttackClip { animationClip = Art.Clip("ZombieAttack" + s),
+			wrapMode = WrapMode.Once, speed = s, secondsToDoAttack = 0.5f }).ToArray();
+		foreach (AttackClip c in walker.attackClips) animation.AddClip(c.animationClip, c.animationClip.name);
+		Run(8, () => Clips(walker).Count(c => c.StartsWith("ZombieAttack")) == 3);
+		// Each clip played got its own speed.
+		foreach (string name in Clips(walker).Where(c => c.StartsWith("ZombieAttack")).Distinct())
+			Assert.Equal(walker.attackClips.Single(c => c.animationClip.name == name).speed, animation[name].speed);
+	}
+
+	[Fact]
 	public void SinglePlayerEnemyRemovesItselfInARoom() {
 		Scenes.Build("match", "YouVsBots");
 		GameObject walker = Object.Instantiate(Resources.Load<GameObject>("Enemies/Walker"), new Vector3(10, 1, 14), Quaternion.identity);
@@ -245,12 +272,33 @@ public class AiTests : EngineTest {
 	}
 
 	[Fact]
+	public void GunBotFiresAtThePlayerInFrontOfItAcrossTheOrigin() {
+		Scenes.Build("match", "YouVsBots");
+		OneBot(new Vector3(60, 1, 90));
+		// The player ahead of it, though their positions point apart from the origin.
+		Player.transform.position = new Vector3(3, 1, 10);
+		GameObject gunner = PhotonNetwork.Instantiate("ZombieGunner", new Vector3(-8, 1, 10), Quaternion.identity, 0);
+		Run(3);
+		Assert.Equal(3, seen.OfType<Bullet>().Count(b => b.shooter == gunner));
+	}
+
+	[Fact]
 	public void BotTakesTheNearestSurvivor() {
 		Scenes.Build("match", "YouVsBots");
 		MultiplayerAi bot = OneBot(new Vector3(10, 1, 24));
 		PhotonNetwork.AddRemotePlayer("Friend");
-		GameObject friend = PhotonNetwork.Instantiate("Characters/Team1/Ranger", new Vector3(14, 1, 20), Quaternion.identity, 0);
-		WaveHumanSpectatorManager.instance.PlayerSpawned(friend);
+		// After the player: one nearer the bot, the friend nearer still, one gone.
+		GameObject[] others = new[] { new Vector3(10, 1, 14), new Vector3(14, 1, 20), new Vector3(12, 1, 22) }
+			.Select(p => PhotonNetwork.Instantiate("Characters/Team1/Ranger", p, Quaternion.identity, 0)).ToArray();
+		foreach (GameObject other in others) WaveHumanSpectatorManager.instance.PlayerSpawned(other);
+		GameObject friend = others[1];
+		PhotonNetwork.Destroy(others[2]);
+		Run(0.02f);
+		// Back in Idle without a target, it takes the nearest.
+		bot.objectToAttack = null;
+		bot.state = AiStates.Idle;
+		Run(0.02f);
+		Assert.Same(friend, bot.objectToAttack);
 
 		Run(5, () => Hp(friend) < 100);
 		Assert.Same(friend, bot.objectToAttack);
