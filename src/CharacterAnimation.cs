@@ -34,7 +34,7 @@ public class CharacterAnimation : MonoBehaviour {
 	/// </summary>
 	void LateUpdate () {
 		// With no selected weapon, the last weapon name is kept.
-		if (weaponManager.SelectedWeapon)
+		if (weaponManager && weaponManager.SelectedWeapon)
 			activeWeapon = weaponManager.SelectedWeapon.weaponName;
 		// Prone starts no body clip here, so the last body clip keeps playing while prone.
 		if (!fpsController.crouch && !fpsController.prone)
@@ -133,7 +133,8 @@ public class CharacterAnimation : MonoBehaviour {
 		}
 		// This runs after the stance is set this frame, so a prone change clears the hand pose on
 		// the same frame.
-		ThirdPersonWeaponControl();
+		if (weaponManager)
+			ThirdPersonWeaponControl();
 	}
 
 	void ThirdPersonWeaponControl(){

@@ -7,7 +7,8 @@ public class Projectile : MonoBehaviour {
     public float destroyDelay;
     public GameObject[] objectsToDestroy;
     ContactPoint contact;
-    Quaternion rotation;
+    Quaternion rotation = Quaternion.identity;
+    bool exploded;
 
     [HideInInspector]
     public bool isRemote;
@@ -34,7 +35,7 @@ public class Projectile : MonoBehaviour {
     {
         contact = collision.contacts[0];
 
-        // Kept for the explosion's orientation; it stays unset if no collision happened before
+        // Kept for the explosion's orientation; it stays identity if no collision happened before
         // Kill.
         rotation = Quaternion.FromToRotation(Vector3.up, contact.normal);
 
@@ -51,6 +52,9 @@ public class Projectile : MonoBehaviour {
 
     void Kill()
     {
+        if (exploded)
+            return;
+        exploded = true;
         GameObject expU = Instantiate(this.explosion, transform.position, rotation);
         // ExplosionDamage reads this to decide whether to deal damage.
         expU.GetComponent<ExplosionDamage>().isRemote = isRemote;

@@ -115,7 +115,7 @@ public class WeaponManager : MonoBehaviour {
 		
 		if (ControlFreak2.CF2Input.GetKeyDown(KeyCode.Alpha3) || changewep == 2) { if (canSwitch) {
 				if (RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP03]") > -1) {
-					if (index != 2) {
+					if (index != 2 && allWeapons.Count > 2) {
 						StartCoroutine (SwitchWeapons (allWeapons [index].gameObject, allWeapons [index = 2].gameObject));
 						index = 2;
 					}
@@ -126,7 +126,7 @@ public class WeaponManager : MonoBehaviour {
 
 		if (ControlFreak2.CF2Input.GetKeyDown(KeyCode.Alpha4) || changewep == 3) { if (canSwitch) {
 				if (RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP04]") > -1) {
-					if (index != 3) {
+					if (index != 3 && allWeapons.Count > 3) {
 						StartCoroutine (SwitchWeapons (allWeapons [index].gameObject, allWeapons [index = 3].gameObject));
 						index = 3;
 					}
@@ -137,7 +137,7 @@ public class WeaponManager : MonoBehaviour {
 
 		if (ControlFreak2.CF2Input.GetKeyDown(KeyCode.Alpha5) || changewep == 4) { if (canSwitch) {
 				if (RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP05]") > -1) {
-					if (index != 4) {
+					if (index != 4 && allWeapons.Count > 4) {
 						StartCoroutine (SwitchWeapons (allWeapons [index].gameObject, allWeapons [index = 4].gameObject));
 						index = 4;
 					}
@@ -149,7 +149,7 @@ public class WeaponManager : MonoBehaviour {
 
 		if (ControlFreak2.CF2Input.GetKeyDown(KeyCode.Alpha6) || changewep == 5) { if (canSwitch) {
 				if (RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP06]") > -1) {
-					if (index != 5) {
+					if (index != 5 && allWeapons.Count > 5) {
 						StartCoroutine (SwitchWeapons (allWeapons [index].gameObject, allWeapons [index = 5].gameObject));
 						index = 5;
 					}
@@ -160,7 +160,7 @@ public class WeaponManager : MonoBehaviour {
 
 		if (ControlFreak2.CF2Input.GetKeyDown(KeyCode.Alpha7) || changewep == 6) { if (canSwitch) {
 				if (RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP07]") > -1) {
-					if (index != 6) {
+					if (index != 6 && allWeapons.Count > 6) {
 						StartCoroutine (SwitchWeapons (allWeapons [index].gameObject, allWeapons [index = 6].gameObject));
 						index = 6;
 					}
@@ -172,7 +172,7 @@ public class WeaponManager : MonoBehaviour {
 
 		if (ControlFreak2.CF2Input.GetKeyDown(KeyCode.Alpha8) || changewep == 7) { if (canSwitch) {
 				if (RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP08]") > -1) {
-					if (index != 7) {
+					if (index != 7 && allWeapons.Count > 7) {
 						StartCoroutine (SwitchWeapons (allWeapons [index].gameObject, allWeapons [index = 7].gameObject));
 						index = 7;}
 			} else { shownowepinroom = 40;}
@@ -181,7 +181,7 @@ public class WeaponManager : MonoBehaviour {
 		
 		if (ControlFreak2.CF2Input.GetKeyDown(KeyCode.Alpha9) || changewep == 8) { if (canSwitch) {
 				if (RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP09]") > -1) {
-					if (index != 8) {
+					if (index != 8 && allWeapons.Count > 8) {
 						StartCoroutine (SwitchWeapons (allWeapons [index].gameObject, allWeapons [index = 8].gameObject));
 						index = 8;}
 			} else { shownowepinroom = 40;}

@@ -136,6 +136,17 @@ public class PlayerTests : EngineTest
 	}
 
 	[Fact]
+	public void NumberKeyPastTheLastWeaponSwitchesNothing()
+	{
+		WeaponManager manager = Match("DM");
+		manager.allWeapons.RemoveRange(2, 8);
+		Press(KeyCode.Alpha3, 0.7f);
+		Assert.Equal(0, manager.index);
+		Assert.Same(Take(1), manager.SelectedWeapon);
+		NoErrors();
+	}
+
+	[Fact]
 	public void SlotTenStaysLockedWithoutThePortalUrl()
 	{
 		WeaponManager manager = Match("DM");
@@ -473,6 +484,18 @@ public class PlayerTests : EngineTest
 		EngineLoop.Run(1f);
 		Assert.Equal(from.y, body.position.y, 2);
 		Assert.Equal("StayIdle", played.Last());
+	}
+
+	[Fact]
+	public void BodyClipsPlayWithoutAWeaponManager()
+	{
+		Match("DM");
+		CharacterAnimation character = Player.GetComponentInChildren<CharacterAnimation>();
+		character.weaponManager = null;
+		Input.Hold(KeyCode.W);
+		EngineLoop.Run(0.2f);
+		Assert.Equal("WalkFront", Anim(character).Played.Last());
+		NoErrors();
 	}
 
 	// ---- J12 weapon pickup ----
