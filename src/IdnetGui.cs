@@ -504,9 +504,8 @@ public class IdnetGui : MonoBehaviour
                             t.Minutes,
                             t.Seconds,
                             Idnet.User.Current.BestScore - Idnet.User.Current.BestScore / 1000 * 1000);
-                    // t.ToString() uses TimeSpan's own format such as "00:01:23", which never
-                    // equals "00:00:000", so the placeholder branch is not taken.
-                    if (t.ToString() == "00:00:000")
+                    // A best time of zero shows the placeholder.
+                    if (answer == "00:00:000")
                     {
                         GUI.Label(
                             new Rect(ContentRect.x + 62f, ContentRect.y + bottom + 0,
@@ -1559,7 +1558,7 @@ public class IdnetGui : MonoBehaviour
         if (!ValidateString(str))
             return false;
 
-        if (str.ToLower().Contains("month"))
+        if (str.ToLower().Contains("month") || str == "0")
         {
             if (showErrorDialog != null)
                 StatusText = "Please choose your birth month";
@@ -1643,8 +1642,8 @@ public class IdnetGui : MonoBehaviour
 
     public void RegisterBirthMonth(Dropdown birthmonth)
     {
-        // The month is stored as its index, where 0 is the "Month" placeholder. The text "0" does
-        // not contain "month", so ValidateBirthMonth does not catch it.
+        // The month is stored as its index, where 0 is the "Month" placeholder, which
+        // ValidateBirthMonth rejects.
         var birthMonthIndex = birthmonth.value.ToString();
         ValidateBirthMonth(birthMonthIndex);
         Idnet.User.Current.BirthMonth = birthMonthIndex;

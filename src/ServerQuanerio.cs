@@ -86,14 +86,13 @@ public class ServerQuanerio : MonoBehaviour
 		PhotonNetwork.AuthValues.AddAuthParameter("u", Garter.I.NetworkAuthentication());
 		PhotonNetwork.AuthValues.AddAuthParameter("g", Garter.I.GameId().ToString());
 		PhotonNetwork.AuthValues.UserId = Garter.I.NetworkUniqueUserId();
-		// The app id must be set before the connect calls below read the server settings. Index 0
+		// The app id must be set before the connect call below reads the server settings. Index 0
 		// is the app id and index 1 is the version prefix.
 		PhotonNetwork.PhotonServerSettings.AppID = Garter.I.GetMultiplayerNetwork()[0];
 		string numero = Garter.I.GetMultiplayerNetwork()[1];
-		PhotonNetwork.ConnectToRegion(CloudRegionCode.us, GameVersion);
 		// The version string combines the prefix with the scene build index, e.g. "3" and scene 2
 		// give "3.2". Photon only puts clients with the same string together.
-		PhotonNetwork.ConnectUsingSettings(numero + "." + SceneManagerHelper.ActiveSceneBuildIndex);
+		PhotonNetwork.ConnectToRegion(CloudRegionCode.us, numero + "." + SceneManagerHelper.ActiveSceneBuildIndex);
 	}
 
 	public void eu()
@@ -105,8 +104,7 @@ public class ServerQuanerio : MonoBehaviour
 		PhotonNetwork.AuthValues.UserId = Garter.I.NetworkUniqueUserId();
 		PhotonNetwork.PhotonServerSettings.AppID = Garter.I.GetMultiplayerNetwork()[0];
 		string numero = Garter.I.GetMultiplayerNetwork()[1];
-		PhotonNetwork.ConnectToRegion(CloudRegionCode.eu, GameVersion);
-		PhotonNetwork.ConnectUsingSettings(numero + "." + SceneManagerHelper.ActiveSceneBuildIndex);
+		PhotonNetwork.ConnectToRegion(CloudRegionCode.eu, numero + "." + SceneManagerHelper.ActiveSceneBuildIndex);
 	}
 
 	public void asia()
@@ -118,8 +116,7 @@ public class ServerQuanerio : MonoBehaviour
 		PhotonNetwork.AuthValues.UserId = Garter.I.NetworkUniqueUserId();
 		PhotonNetwork.PhotonServerSettings.AppID = Garter.I.GetMultiplayerNetwork()[0];
 		string numero = Garter.I.GetMultiplayerNetwork()[1];
-		PhotonNetwork.ConnectToRegion(CloudRegionCode.asia, GameVersion);
-		PhotonNetwork.ConnectUsingSettings(numero + "." + SceneManagerHelper.ActiveSceneBuildIndex);
+		PhotonNetwork.ConnectToRegion(CloudRegionCode.asia, numero + "." + SceneManagerHelper.ActiveSceneBuildIndex);
 	}
 
 	public void ru()
@@ -131,8 +128,7 @@ public class ServerQuanerio : MonoBehaviour
 		PhotonNetwork.AuthValues.UserId = Garter.I.NetworkUniqueUserId();
 		PhotonNetwork.PhotonServerSettings.AppID = Garter.I.GetMultiplayerNetwork()[0];
 		string numero = Garter.I.GetMultiplayerNetwork()[1];
-		PhotonNetwork.ConnectToRegion(CloudRegionCode.ru, GameVersion);
-		PhotonNetwork.ConnectUsingSettings(numero + "." + SceneManagerHelper.ActiveSceneBuildIndex);
+		PhotonNetwork.ConnectToRegion(CloudRegionCode.ru, numero + "." + SceneManagerHelper.ActiveSceneBuildIndex);
 	}
 
 	/// <summary>

@@ -14,9 +14,15 @@ public class m_CharacterSlots : MonoBehaviour
     [Space]
     public GameObject loadingPan;
 
+    IEnumerator building;
+
     public void refresh()
     {
-        StartCoroutine(refreshCor());
+        // A rebuild still running is stopped, so two never fill the panels together.
+        if (building != null)
+            StopCoroutine(building);
+        building = refreshCor();
+        StartCoroutine(building);
     }
 
     IEnumerator refreshCor()
@@ -159,8 +165,7 @@ public class m_CharacterSlots : MonoBehaviour
                     m_PrefsHandler.SetString("Player1", input.gameObject.name);
                 }
 
-                // refresh starts a new coroutine while this one may still be running, so two
-                // builds can interleave if clicked mid-build.
+                // refresh stops this build if it is still running and starts a new one.
                 refresh();
             });
 

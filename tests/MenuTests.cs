@@ -155,6 +155,14 @@ public class MenuTests : EngineTest
 		Assert.Equal(new[] { false, true }, buttons.Select(Marked));
 		Assert.Equal(new[] { "Unequipped", "Equipped" }, buttons.Select(Label));
 		Assert.False(slots.loadingPan.activeSelf);
+
+		// A click on a new button while the rebuild still fills the other panels replaces it.
+		buttons[0].GetComponent<Button>().onClick.Invoke();
+		EngineLoop.Run(0.3f);
+		Buttons(slots.team1_content)[1].GetComponent<Button>().onClick.Invoke();
+		EngineLoop.Run(1);
+		GameObject[] contents = { slots.team1_content, slots.team2_content, slots.team3_content };
+		Assert.Equal(new[] { 1, 2, 3 }.Select(n => Characters(n).Count), contents.Select(c => Buttons(c).Count));
 	}
 
 	[Fact]

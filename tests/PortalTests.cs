@@ -53,14 +53,15 @@ public class PortalTests : EngineTest
 		return Array.FindIndex(gui.Dots, d => d.color.g < 0.5f);
 	}
 
-	// The answers of a register step (step 2: the avatar button; step 3: month and year indexes).
+	// The answers of a register step (step 2: the avatar button; step 3: month and year indexes,
+	// each picked after another entry, so going back to the placeholder is stored too).
 	static void Answer(int step, string a, string b)
 	{
 		switch (step) {
 		case 0: Do("set RegNickname " + a); break;
 		case 1: Do("set RegEmail " + a); Do("set RegPassword " + b); break;
 		case 2: if (a != "") Do("click " + a); break;
-		case 3: Do("set MonthsList " + a); Do("set YearList 1"); Do("set YearList " + b); break;
+		case 3: Do("set MonthsList 1"); Do("set MonthsList " + a); Do("set YearList 1"); Do("set YearList " + b); break;
 		}
 		EngineLoop.Run(0.04f);
 	}
