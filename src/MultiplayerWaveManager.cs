@@ -203,15 +203,17 @@ public class MultiplayerWaveManager : Photon.PunBehaviour
         WaveZombieSpectatorManager.instance.ZombieSpawned(id);
     }
     /// <summary>
-    /// The clip is chosen by the local currentWave. The bound check skips the sound when this
-    /// client's list holds fewer waves.
+    /// i is the wave that started. The master has removed finished waves, so that wave is at index 0
+    /// there; other clients index their full list with i - 1. The bound check skips the sound when
+    /// this client's list holds fewer waves.
     /// </summary>
     [PunRPC]
     void WaveStarted(int i)
     {
-        if (zombieWaves.Count > currentWave - 1)
+        int w = PhotonNetwork.isMasterClient ? 0 : i - 1;
+        if (zombieWaves.Count > w)
         {
-            GetComponent<AudioSource>().clip = zombieWaves[currentWave - 1].sound;
+            GetComponent<AudioSource>().clip = zombieWaves[w].sound;
             GetComponent<AudioSource>().Play();
         }
     }
@@ -274,7 +276,8 @@ public class MultiplayerWaveManager : Photon.PunBehaviour
             StartCoroutine(WaitForSecondsRealtime(2f, HideWavePopupMessage));
             if (PhotonNetwork.isMasterClient)
             {
-                gameObject.GetPhotonView().RPC("WaveStarted", PhotonTargets.AllBufferedViaServer, currentWave);
+                if (!firedOnce)
+                    gameObject.GetPhotonView().RPC("WaveStarted", PhotonTargets.AllBufferedViaServer, currentWave);
                 // Scales with player count and is capped. Example: 4 per player with 8 players
                 // gives 32, clipped to 25.
                 maxAi = RoomMultiplayerMenu.instance.maxAi * PhotonNetwork.room.PlayerCount;
@@ -284,7 +287,8 @@ public class MultiplayerWaveManager : Photon.PunBehaviour
                 }
             }
             // The rounded time matches timeBetweenWaves for about a second of frames, so firedOnce
-            // limits the start sound to one play. It is cleared once the countdown has passed.
+            // limits the start sound and the WaveStarted RPC to one each. It is cleared once the
+            // countdown has passed.
             if (!firedOnce)
             {
 
@@ -302,7 +306,7 @@ public class MultiplayerWaveManager : Photon.PunBehaviour
 
 
         //If its time to spawn
-        if (aiAlive.Count != maxAi &&
+        if (PhotonNetwork.isMasterClient && aiAlive.Count != maxAi &&
             maxAi > aiAlive.Count)
         {
             //Set the ammount of ai left to spawn and display it on text.
@@ -364,7 +368,7 @@ public class MultiplayerWaveManager : Photon.PunBehaviour
                 }
 
                 //Random location to spawn   
-                int pick = UnityEngine.Random.Range(0, zombieWaves[0].spawnPoints.Count - 1);
+                int pick = UnityEngine.Random.Range(0, zombieWaves[0].spawnPoints.Count);
                 //Random zombie to spawn
                 int randomZombie = new System.Random(System.DateTime.Now.Millisecond).Next(0, zombieWaves[0].Ai.Count);
                 //Spawn it and add him to list

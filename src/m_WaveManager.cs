@@ -304,7 +304,7 @@ public class m_WaveManager : PunBehaviour
 
     void SyncCompleted()
     {
-        pv.RPC("RPCSyncCompleted", PhotonTargets.AllBuffered);
+        pv.RPC("RPCSyncCompleted", PhotonTargets.All);
 
     }
 
@@ -315,8 +315,8 @@ public class m_WaveManager : PunBehaviour
 
         Audio.instance.PlaySound(Audio.instance.WinSound, 1f, Vector3.zero);
 
-        // With no saved value this stores -999, so a first win does not count from zero.
-        int wins = m_PrefsHandler.GetInt("Win", -1000);
+        // With no saved value a first win counts from zero.
+        int wins = m_PrefsHandler.GetInt("Win", 0);
         m_PrefsHandler.SetInt("Win", wins + 1);
 
         // Every client records the win; only the master schedules the restart.
@@ -350,8 +350,8 @@ public class m_WaveManager : PunBehaviour
                 {
                     GUI.Box(new Rect((Screen.width / 2) - 130.0f, 35.0f, 250.0f, 25.0f), "Zombies (" + AmountKilled + "/" + AmountToSpawn + ")");
 
-                    // CurrentWave is zero-based, so the first wave shows as 0 of the total.
-                    GUI.Box(new Rect((Screen.width / 2) - 110.0f, 70.0f, 200.0f, 25.0f), "Wave (" + CurrentWave + "/" + WaveList.Count + ")");
+                    // CurrentWave is zero-based, so one is added: the first wave shows as 1 of the total.
+                    GUI.Box(new Rect((Screen.width / 2) - 110.0f, 70.0f, 200.0f, 25.0f), "Wave (" + (CurrentWave + 1) + "/" + WaveList.Count + ")");
                 }
             }
             else

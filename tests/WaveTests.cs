@@ -98,6 +98,7 @@ public class WaveTests : EngineTest {
 		Run(0.5f);
 		Assert.False(m.waveMessagePopupText.gameObject.activeSelf);
 		Assert.Equal(1, Heard(m.startWaveSound));
+		Assert.Equal(1, m.GetComponent<AudioSource>().playCount);
 		Assert.Equal("Ai remaining: 2", m.aiRemainingText.text);
 		Assert.Equal("Wave#: 1/2", m.currentWaveText.text);
 		Assert.Equal("Survivors alive: 1", m.survivorsAliveText.text);
@@ -159,6 +160,16 @@ public class WaveTests : EngineTest {
 	}
 
 	[Fact]
+	public void SurvivalSpawnsOnlyOnTheMaster() {
+		MultiplayerWaveManager m = Survival(2, 2, 1);
+		PhotonNetwork.AddRemotePlayer("Host", true);
+		Run(4f);
+		Assert.Equal(m.zombieWaves[0].msg, m.waveMessagePopupText.text);
+		Assert.Empty(Zombies());
+		Assert.Equal(2, m.zombieWaves.Count);
+	}
+
+	[Fact]
 	public void SurvivalSpawnsNoMoreThanMaxAILimit() {
 		MultiplayerWaveManager m = Survival(2, 6, 1);
 		RoomMultiplayerMenu.instance.maxAi = 3;
@@ -212,7 +223,6 @@ public class WaveTests : EngineTest {
 	[Fact]
 	public void WaveSurvivalCountsDownSpawnsFromItsFolderAndRestarts() {
 		m_WaveManager w = WaveSurvival(2, 1f);
-		PlayerPrefs.SetInt("Win", 3);
 		Assert.Equal("Starting Wave In : 10", Box("Starting Wave In"));
 		Run(3f);
 		Assert.Equal("Starting Wave In : 7", Box("Starting Wave In"));
@@ -227,7 +237,7 @@ public class WaveTests : EngineTest {
 		Assert.All(Zombies(), z => Assert.Contains(z.name, kinds));
 		Assert.All(Zombies(), z => Assert.Contains(born[z], spawns));
 		Assert.Equal("Zombies (0/2)", Box("Zombies"));
-		Assert.Equal("Wave (0/2)", Box("Wave ("));
+		Assert.Equal("Wave (1/2)", Box("Wave ("));
 
 		Kill(Zombies()[0]);
 		Assert.Equal("Zombies (1/2)", Box("Zombies"));
@@ -235,17 +245,17 @@ public class WaveTests : EngineTest {
 		Assert.Equal(1, Heard(Audio.instance.WaveEnd));
 		Assert.Equal("Starting Wave In : 10", Box("Starting Wave In"));
 		RunUntil(() => Zombies().Count == 1);
-		Assert.Equal("Wave (1/2)", Box("Wave ("));
+		Assert.Equal("Wave (2/2)", Box("Wave ("));
 		Assert.Equal(0, Heard(Audio.instance.WinSound));
 
 		Kill(Zombies()[0]);
 		Assert.Equal("CONGRATS, COMPLETED!!!", Box("CONGRATS"));
 		Assert.Equal(1, Heard(Audio.instance.WinSound));
-		Assert.Equal(4, PlayerPrefs.GetInt("Win"));
+		Assert.Equal(1, PlayerPrefs.GetInt("Win"));
 		Run(5.2f);
 		Assert.Equal("Restarting In (10)", Box("Restarting In"));
 		RunUntil(() => Zombies().Count == 1);
-		Assert.Equal("Wave (0/2)", Box("Wave ("));
+		Assert.Equal("Wave (1/2)", Box("Wave ("));
 		Assert.Equal("Zombies (0/2)", Box("Zombies"));
 	}
 
@@ -308,7 +318,7 @@ public class WaveTests : EngineTest {
 		Run(1f);
 		Assert.Equal("Restarting In (2)", Box("Restarting In"));
 		RunUntil(() => Box("Zombies") == "Zombies (0/3)");
-		Assert.Equal("Wave (0/2)", Box("Wave ("));
+		Assert.Equal("Wave (1/2)", Box("Wave ("));
 	}
 
 	[Fact]
