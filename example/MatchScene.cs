@@ -3,8 +3,7 @@
 // lobby button does, then builds the level as loading it after joining does (ground, camera, Audio, the
 // spectator lists, both wave managers with their HUD texts, a weapon on the ground) and spawns the
 // player into team 1 as the team button does. A single-player scene has no room: the scene puts the
-// player in and a few enemies around it. Everything stands at x > 0 (MultiplayerAi's aim check
-// compares position angles around the origin).
+// player in and a few enemies around it.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
