@@ -6,7 +6,7 @@ using UnityEngine.AI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>J15 single-player AI and J16 networked AI, through the example's scenes and prefabs.</summary>
+/// <summary>Single-player AI and networked AI, through the example's scenes and prefabs.</summary>
 public class AiTests : EngineTest {
 	readonly List<Component> seen = new List<Component>();
 

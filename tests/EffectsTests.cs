@@ -38,7 +38,7 @@ public class EffectsTests : EngineTest
 		return box;
 	}
 
-	// J20
+	// ---- sounds ----
 
 	[Fact]
 	public void SoundPlaysAtItsPositionAndIsGoneAfterTheClip()
@@ -129,7 +129,7 @@ public class EffectsTests : EngineTest
 		Assert.Equal(plays, debris.audioSource.playCount);
 	}
 
-	// J21
+	// ---- timed effects ----
 
 	[Fact]
 	public void DestroyAfterRemovesItsObjectAfterItsTime()
@@ -249,7 +249,8 @@ public class EffectsTests : EngineTest
 		Assert.Equal(0f, material.color.a);
 	}
 
-	// J22: camera at (0, 1, 0) looking along +z, a player at (0, 0, 5), a bot anchor further on.
+	// ---- floating marker and press handler ----
+	// Camera at (0, 1, 0) looking along +z, a player at (0, 0, 5), a bot anchor further on.
 
 	static FloatingImage Marker(Vector3 anchorAt, bool dontShowWhenBlocked)
 	{
@@ -329,7 +330,7 @@ public class EffectsTests : EngineTest
 		Assert.Equal(1, presses);
 	}
 
-	// J27
+	// ---- save record and saved waves ----
 
 	static string ToXml<T>(T value)
 	{

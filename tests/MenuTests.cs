@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>The menu scene of the start (J1-J6), driven as its buttons and the host's commands drive it.</summary>
+/// <summary>The menu scene of the start, driven as its buttons and the host's commands drive it.</summary>
 public class MenuTests : EngineTest
 {
 	// The scene as the start builds it, after its first frame; its ServerChose holds the panels both

@@ -5,7 +5,7 @@ using UnityEngine.AI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>J7-J14 and their rules, through the example's match scene and the keys a player presses.</summary>
+/// <summary>The player's weapons, movement and damage, and their rules, through the example's match scene and the keys a player presses.</summary>
 public class PlayerTests : EngineTest
 {
 	const string Refused = "This Weapon Is Disabled In This Room !!!";
@@ -82,7 +82,7 @@ public class PlayerTests : EngineTest
 		return Park(PhotonNetwork.Instantiate(prefab, at, Quaternion.identity, 0).GetComponent<MultiplayerAi>(), at);
 	}
 
-	// ---- J7 weapon switching ----
+	// ---- weapon switching ----
 
 	[Fact]
 	public void FirstWeaponIsTakenAndANumberKeySwitchesAfterSwitchTime()
@@ -167,7 +167,7 @@ public class PlayerTests : EngineTest
 		Assert.True(manager.allWeapons[0].gameObject.activeSelf);
 	}
 
-	// ---- J8 HUD ----
+	// ---- HUD ----
 
 	[Fact]
 	public void HudCountsShellsGrenadesAndShowsKnifeAndWeaponBar()
@@ -222,7 +222,7 @@ public class PlayerTests : EngineTest
 		Assert.Equal(28, gun.machineGun.bulletsLeft);
 	}
 
-	// ---- J9 firing ----
+	// ---- firing ----
 
 	[Fact]
 	public void GunsFireAtTheirRateWithSpreadAndReloadAfterReloadTime()
@@ -389,7 +389,7 @@ public class PlayerTests : EngineTest
 		Assert.Equal(0f, flash.material.color.a);
 	}
 
-	// ---- J10 weapon animations and scope ----
+	// ---- weapon animations and scope ----
 
 	[Fact]
 	public void FireAndReloadClipsFollowShotsAndReloadTimeAndScopeHidesTheSniper()
@@ -426,7 +426,7 @@ public class PlayerTests : EngineTest
 		Assert.True(model.activeSelf);
 	}
 
-	// ---- J11 movement and body animation ----
+	// ---- movement and body animation ----
 
 	[Fact]
 	public void KeysMoveThePlayerWithTheirBodyClipsAndHandsFollowTheWeapon()
@@ -498,7 +498,7 @@ public class PlayerTests : EngineTest
 		NoErrors();
 	}
 
-	// ---- J12 weapon pickup ----
+	// ---- weapon pickup ----
 
 	[Fact]
 	public void WalkingOntoTheItemMakesItThePickAndFTakesItIntoTheSlot()
@@ -527,7 +527,7 @@ public class PlayerTests : EngineTest
 		Assert.True(Shown(Prefabs.ItemWeapon));
 	}
 
-	// ---- J13 flashlight ----
+	// ---- flashlight ----
 
 	[Fact]
 	public void GTurnsTheFlashlightOnAndOffWithAClick()
@@ -545,7 +545,7 @@ public class PlayerTests : EngineTest
 		Assert.Equal(2, click.playCount);
 	}
 
-	// ---- J14 player damage and death ----
+	// ---- player damage and death ----
 
 	[Fact]
 	public void BotBulletsAndMeleeLowerHpAndDeathRemovesThePlayer()

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The portal GUI (J23-J26) in the example's portal scene, driven as a player would.</summary>
+/// <summary>The portal GUI in the example's portal scene, driven as a player would.</summary>
 public class PortalTests : EngineTest
 {
 	readonly IdnetGui gui;

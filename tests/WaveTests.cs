@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J17 Survival, J18 Wave Survival and J19 spectator lists through the example's match scene.</summary>
+/// <summary>Survival, Wave Survival and the spectator lists through the example's match scene.</summary>
 public class WaveTests : EngineTest {
 	readonly HashSet<AudioSource> heard = new HashSet<AudioSource>();
 	readonly Dictionary<GameObject, Vector3> born = new Dictionary<GameObject, Vector3>();
