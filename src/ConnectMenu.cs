@@ -11,7 +11,7 @@ public class ConnectMenu : MonoBehaviour {
 	/// <summary>
 	/// The server-choice flag; the server menus clear it when the connection to Photon is lost.
 	/// </summary>
-	public static bool chooseserve;
+	public static bool serverChosen;
 
 	public string gameMode = "";
 

@@ -25,7 +25,7 @@ public class RoomMultiplayerMenu : Photon.PunBehaviour {
 	/// The weapon slots the room allows, as the tags WeaponManager looks for ("[WEP02]" opens slot
 	/// 2). Every slot until a room says otherwise.
 	/// </summary>
-	public static string Awooledweops = AllWeapons;
+	public static string roomAllowedWeapons = AllWeapons;
 
 	public MenuMode mode = MenuMode.Deathmatch;
 
@@ -97,7 +97,7 @@ public class RoomMultiplayerMenu : Photon.PunBehaviour {
 	public override void OnJoinedRoom(){
 		gameMode = (string)PhotonNetwork.room.CustomProperties["GameMode"];
 		string weapons = (string)PhotonNetwork.room.CustomProperties["AllowedWeapons"];
-		Awooledweops = weapons != null ? weapons : AllWeapons;
+		roomAllowedWeapons = weapons != null ? weapons : AllWeapons;
 
 		Hashtable playerProperties = new Hashtable();
 		playerProperties["Kills"] = 0;

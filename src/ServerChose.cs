@@ -119,13 +119,13 @@ public class ServerChose : MonoBehaviour
 
 
 	/// <summary>
-	/// Photon callback. It clears ConnectMenu.chooseserve and puts the server menu back in place of
+	/// Photon callback. It clears ConnectMenu.serverChosen and puts the server menu back in place of
 	/// the lobby.
 	/// </summary>
 	void OnDisconnectedFromPhoton()
 	{
 
-		ConnectMenu.chooseserve = false;
+		ConnectMenu.serverChosen = false;
 
 		lob.SetActive(false);
 

@@ -89,10 +89,10 @@ public class ServerQuanerio : MonoBehaviour
 		// The app id must be set before the connect call below reads the server settings. Index 0
 		// is the app id and index 1 is the version prefix.
 		PhotonNetwork.PhotonServerSettings.AppID = Garter.I.GetMultiplayerNetwork()[0];
-		string numero = Garter.I.GetMultiplayerNetwork()[1];
+		string versionPrefix = Garter.I.GetMultiplayerNetwork()[1];
 		// The version string combines the prefix with the scene build index, e.g. "3" and scene 2
 		// give "3.2". Photon only puts clients with the same string together.
-		PhotonNetwork.ConnectToRegion(CloudRegionCode.us, numero + "." + SceneManagerHelper.ActiveSceneBuildIndex);
+		PhotonNetwork.ConnectToRegion(CloudRegionCode.us, versionPrefix + "." + SceneManagerHelper.ActiveSceneBuildIndex);
 	}
 
 	public void eu()
@@ -103,8 +103,8 @@ public class ServerQuanerio : MonoBehaviour
 		PhotonNetwork.AuthValues.AddAuthParameter("g", Garter.I.GameId().ToString());
 		PhotonNetwork.AuthValues.UserId = Garter.I.NetworkUniqueUserId();
 		PhotonNetwork.PhotonServerSettings.AppID = Garter.I.GetMultiplayerNetwork()[0];
-		string numero = Garter.I.GetMultiplayerNetwork()[1];
-		PhotonNetwork.ConnectToRegion(CloudRegionCode.eu, numero + "." + SceneManagerHelper.ActiveSceneBuildIndex);
+		string versionPrefix = Garter.I.GetMultiplayerNetwork()[1];
+		PhotonNetwork.ConnectToRegion(CloudRegionCode.eu, versionPrefix + "." + SceneManagerHelper.ActiveSceneBuildIndex);
 	}
 
 	public void asia()
@@ -115,8 +115,8 @@ public class ServerQuanerio : MonoBehaviour
 		PhotonNetwork.AuthValues.AddAuthParameter("g", Garter.I.GameId().ToString());
 		PhotonNetwork.AuthValues.UserId = Garter.I.NetworkUniqueUserId();
 		PhotonNetwork.PhotonServerSettings.AppID = Garter.I.GetMultiplayerNetwork()[0];
-		string numero = Garter.I.GetMultiplayerNetwork()[1];
-		PhotonNetwork.ConnectToRegion(CloudRegionCode.asia, numero + "." + SceneManagerHelper.ActiveSceneBuildIndex);
+		string versionPrefix = Garter.I.GetMultiplayerNetwork()[1];
+		PhotonNetwork.ConnectToRegion(CloudRegionCode.asia, versionPrefix + "." + SceneManagerHelper.ActiveSceneBuildIndex);
 	}
 
 	public void ru()
@@ -127,8 +127,8 @@ public class ServerQuanerio : MonoBehaviour
 		PhotonNetwork.AuthValues.AddAuthParameter("g", Garter.I.GameId().ToString());
 		PhotonNetwork.AuthValues.UserId = Garter.I.NetworkUniqueUserId();
 		PhotonNetwork.PhotonServerSettings.AppID = Garter.I.GetMultiplayerNetwork()[0];
-		string numero = Garter.I.GetMultiplayerNetwork()[1];
-		PhotonNetwork.ConnectToRegion(CloudRegionCode.ru, numero + "." + SceneManagerHelper.ActiveSceneBuildIndex);
+		string versionPrefix = Garter.I.GetMultiplayerNetwork()[1];
+		PhotonNetwork.ConnectToRegion(CloudRegionCode.ru, versionPrefix + "." + SceneManagerHelper.ActiveSceneBuildIndex);
 	}
 
 	/// <summary>
@@ -144,7 +144,7 @@ public class ServerQuanerio : MonoBehaviour
 	void OnDisconnectedFromPhoton()
 	{
 
-		ConnectMenu.chooseserve = false;
+		ConnectMenu.serverChosen = false;
 
 		lob.SetActive(false);
 

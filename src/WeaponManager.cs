@@ -103,7 +103,7 @@ public class WeaponManager : MonoBehaviour {
 		if (ControlFreak2.CF2Input.GetKeyDown(KeyCode.Alpha2) || changewep == 1) { if (canSwitch) {
 				// The slot is allowed only if the room's allowed-weapons string contains its tag.
 				// Otherwise the notice is shown.
-				if (RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP02]") > -1) {
+				if (RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP02]") > -1) {
 					if (index != 1) {
 						StartCoroutine (SwitchWeapons (allWeapons [index].gameObject, allWeapons [index = 1].gameObject));
 						index = 1;
@@ -114,7 +114,7 @@ public class WeaponManager : MonoBehaviour {
 		}		
 		
 		if (ControlFreak2.CF2Input.GetKeyDown(KeyCode.Alpha3) || changewep == 2) { if (canSwitch) {
-				if (RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP03]") > -1) {
+				if (RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP03]") > -1) {
 					if (index != 2 && allWeapons.Count > 2) {
 						StartCoroutine (SwitchWeapons (allWeapons [index].gameObject, allWeapons [index = 2].gameObject));
 						index = 2;
@@ -125,7 +125,7 @@ public class WeaponManager : MonoBehaviour {
 		}	
 
 		if (ControlFreak2.CF2Input.GetKeyDown(KeyCode.Alpha4) || changewep == 3) { if (canSwitch) {
-				if (RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP04]") > -1) {
+				if (RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP04]") > -1) {
 					if (index != 3 && allWeapons.Count > 3) {
 						StartCoroutine (SwitchWeapons (allWeapons [index].gameObject, allWeapons [index = 3].gameObject));
 						index = 3;
@@ -136,7 +136,7 @@ public class WeaponManager : MonoBehaviour {
 		}				
 
 		if (ControlFreak2.CF2Input.GetKeyDown(KeyCode.Alpha5) || changewep == 4) { if (canSwitch) {
-				if (RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP05]") > -1) {
+				if (RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP05]") > -1) {
 					if (index != 4 && allWeapons.Count > 4) {
 						StartCoroutine (SwitchWeapons (allWeapons [index].gameObject, allWeapons [index = 4].gameObject));
 						index = 4;
@@ -148,7 +148,7 @@ public class WeaponManager : MonoBehaviour {
 
 
 		if (ControlFreak2.CF2Input.GetKeyDown(KeyCode.Alpha6) || changewep == 5) { if (canSwitch) {
-				if (RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP06]") > -1) {
+				if (RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP06]") > -1) {
 					if (index != 5 && allWeapons.Count > 5) {
 						StartCoroutine (SwitchWeapons (allWeapons [index].gameObject, allWeapons [index = 5].gameObject));
 						index = 5;
@@ -159,7 +159,7 @@ public class WeaponManager : MonoBehaviour {
 
 
 		if (ControlFreak2.CF2Input.GetKeyDown(KeyCode.Alpha7) || changewep == 6) { if (canSwitch) {
-				if (RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP07]") > -1) {
+				if (RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP07]") > -1) {
 					if (index != 6 && allWeapons.Count > 6) {
 						StartCoroutine (SwitchWeapons (allWeapons [index].gameObject, allWeapons [index = 6].gameObject));
 						index = 6;
@@ -171,7 +171,7 @@ public class WeaponManager : MonoBehaviour {
 		
 
 		if (ControlFreak2.CF2Input.GetKeyDown(KeyCode.Alpha8) || changewep == 7) { if (canSwitch) {
-				if (RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP08]") > -1) {
+				if (RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP08]") > -1) {
 					if (index != 7 && allWeapons.Count > 7) {
 						StartCoroutine (SwitchWeapons (allWeapons [index].gameObject, allWeapons [index = 7].gameObject));
 						index = 7;}
@@ -180,7 +180,7 @@ public class WeaponManager : MonoBehaviour {
 		}					
 		
 		if (ControlFreak2.CF2Input.GetKeyDown(KeyCode.Alpha9) || changewep == 8) { if (canSwitch) {
-				if (RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP09]") > -1) {
+				if (RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP09]") > -1) {
 					if (index != 8 && allWeapons.Count > 8) {
 						StartCoroutine (SwitchWeapons (allWeapons [index].gameObject, allWeapons [index = 8].gameObject));
 						index = 8;}
@@ -190,7 +190,7 @@ public class WeaponManager : MonoBehaviour {
 
 		// Slot 10 needs exactly ten weapons, the room tag and the URL check to pass.
 		if (ControlFreak2.CF2Input.GetKeyDown(KeyCode.Alpha0) || changewep == 9) {
-				if(canSwitch && allWeapons.Count == 10 && RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP10]") > -1 && SuperWeapons == 1) {
+				if(canSwitch && allWeapons.Count == 10 && RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP10]") > -1 && SuperWeapons == 1) {
 				if(index!=9)	{
 						StartCoroutine(SwitchWeapons(allWeapons[index].gameObject,allWeapons[index=9].gameObject));
 							index = 9;}
@@ -210,17 +210,17 @@ public class WeaponManager : MonoBehaviour {
 			{
 			
 			index2 = index;
-				if (index2 == 0 && RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP02]") > -1 && changewep == -1){ changewep = 1;} else{	if (index2 == 0) { index2++;}}
-				if (index2 == 1 && RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP03]") > -1 && changewep == -1){ changewep = 2;} else{	if (index2 == 1) { index2++;}}
-				if (index2 == 2 && RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP04]") > -1 && changewep == -1){ changewep = 3;} else{	if (index2 == 2) { index2++;}}
-				if (index2 == 3 && RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP05]") > -1 && changewep == -1){ changewep = 4;} else{	if (index2 == 3) { index2++;}}
-				if (index2 == 4 && RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP06]") > -1 && changewep == -1){ changewep = 5;} else{	if (index2 == 4) { index2++;}}
-				if (index2 == 5 && RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP07]") > -1 && changewep == -1){ changewep = 6;} else{	if (index2 == 5) { index2++;}}
-				if (index2 == 6 && RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP08]") > -1 && changewep == -1){ changewep = 7;} else{	if (index2 == 6) { index2++;}}
-				if (index2 == 7 && RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP09]") > -1 && changewep == -1){ changewep = 8;} else{	if (index2 == 7) { index2++;}}
-				if (index2 == 8 && RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP10]") > -1 && SuperWeapons == 1 && changewep == -1){ changewep = 9;} else{	if(index2 == 8) { index2++; }}
+				if (index2 == 0 && RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP02]") > -1 && changewep == -1){ changewep = 1;} else{	if (index2 == 0) { index2++;}}
+				if (index2 == 1 && RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP03]") > -1 && changewep == -1){ changewep = 2;} else{	if (index2 == 1) { index2++;}}
+				if (index2 == 2 && RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP04]") > -1 && changewep == -1){ changewep = 3;} else{	if (index2 == 2) { index2++;}}
+				if (index2 == 3 && RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP05]") > -1 && changewep == -1){ changewep = 4;} else{	if (index2 == 3) { index2++;}}
+				if (index2 == 4 && RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP06]") > -1 && changewep == -1){ changewep = 5;} else{	if (index2 == 4) { index2++;}}
+				if (index2 == 5 && RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP07]") > -1 && changewep == -1){ changewep = 6;} else{	if (index2 == 5) { index2++;}}
+				if (index2 == 6 && RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP08]") > -1 && changewep == -1){ changewep = 7;} else{	if (index2 == 6) { index2++;}}
+				if (index2 == 7 && RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP09]") > -1 && changewep == -1){ changewep = 8;} else{	if (index2 == 7) { index2++;}}
+				if (index2 == 8 && RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP10]") > -1 && SuperWeapons == 1 && changewep == -1){ changewep = 9;} else{	if(index2 == 8) { index2++; }}
 				// The walk wraps back to slot 1 after the last slot.
-				if (index2 == 9 && RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP10]") > -1 && SuperWeapons == 1 && changewep == -1){ changewep = 0;} else{	if(index2 == 9) { index2 = 0; changewep = 0;}}
+				if (index2 == 9 && RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP10]") > -1 && SuperWeapons == 1 && changewep == -1){ changewep = 0;} else{	if(index2 == 9) { index2 = 0; changewep = 0;}}
 			}
 
 		}
@@ -235,25 +235,25 @@ public class WeaponManager : MonoBehaviour {
 				
 				index2 = index;
 
-				if (index2 == 9 && RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP09]") > -1 && SuperWeapons == 1 && changewep == -1){ changewep = 8;} else{	if(index2 == 9) { index2--;  }}
-				if (index2 == 8 && RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP08]") > -1 && changewep == -1){ changewep = 7;} else{	if (index2 == 8) { index2--;}}
-				if (index2 == 7 && RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP07]") > -1 && changewep == -1){ changewep = 6;} else{	if (index2 == 7) { index2--;}}
-				if (index2 == 6 && RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP06]") > -1 && changewep == -1){ changewep = 5;} else{	if (index2 == 6) { index2--;}}
-				if (index2 == 5 && RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP05]") > -1 && changewep == -1){ changewep = 4;} else{	if (index2 == 5) { index2--;}}
-				if (index2 == 4 && RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP04]") > -1 && changewep == -1){ changewep = 3;} else{	if (index2 == 4) { index2--;}}
-				if (index2 == 3 && RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP03]") > -1 && changewep == -1){ changewep = 2;} else{	if (index2 == 3) { index2--;}}
-				if (index2 == 2 && RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP02]") > -1 && changewep == -1){ changewep = 1;} else{	if (index2 == 2) { index2--;}}
-				if (index2 == 1 && RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP01]") > -1 && changewep == -1){ changewep = 0;} else{	if (index2 == 1) { index2--;}}
-				if (index2 == 0 && RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP10]") > -1 && SuperWeapons == 1 && changewep == -1){ changewep = 9;} else{	if(index2 == 0) { index2 = 9; }}
-				if (index2 == 9 && RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP09]") > -1 && changewep == -1){ changewep = 8;} else{	if (index2 == 9) { index2--;}}
-				if (index2 == 8 && RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP08]") > -1 && changewep == -1){ changewep = 7;} else{	if (index2 == 8) { index2--;}}
-				if (index2 == 7 && RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP07]") > -1 && changewep == -1){ changewep = 6;} else{	if (index2 == 7) { index2--;}}
-				if (index2 == 6 && RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP06]") > -1 && changewep == -1){ changewep = 5;} else{	if (index2 == 6) { index2--;}}
-				if (index2 == 5 && RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP05]") > -1 && changewep == -1){ changewep = 4;} else{	if (index2 == 5) { index2--;}}
-				if (index2 == 4 && RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP04]") > -1 && changewep == -1){ changewep = 3;} else{	if (index2 == 4) { index2--;}}
-				if (index2 == 3 && RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP03]") > -1 && changewep == -1){ changewep = 2;} else{	if (index2 == 3) { index2--;}}
-				if (index2 == 2 && RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP02]") > -1 && changewep == -1){ changewep = 1;} else{	if (index2 == 2) { index2--;}}
-				if (index2 == 1 && RoomMultiplayerMenu.Awooledweops.IndexOf ("[WEP01]") > -1 && changewep == -1){ changewep = 0; return;} else{	if (index2 == 1) { index2--;}}
+				if (index2 == 9 && RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP09]") > -1 && SuperWeapons == 1 && changewep == -1){ changewep = 8;} else{	if(index2 == 9) { index2--;  }}
+				if (index2 == 8 && RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP08]") > -1 && changewep == -1){ changewep = 7;} else{	if (index2 == 8) { index2--;}}
+				if (index2 == 7 && RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP07]") > -1 && changewep == -1){ changewep = 6;} else{	if (index2 == 7) { index2--;}}
+				if (index2 == 6 && RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP06]") > -1 && changewep == -1){ changewep = 5;} else{	if (index2 == 6) { index2--;}}
+				if (index2 == 5 && RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP05]") > -1 && changewep == -1){ changewep = 4;} else{	if (index2 == 5) { index2--;}}
+				if (index2 == 4 && RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP04]") > -1 && changewep == -1){ changewep = 3;} else{	if (index2 == 4) { index2--;}}
+				if (index2 == 3 && RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP03]") > -1 && changewep == -1){ changewep = 2;} else{	if (index2 == 3) { index2--;}}
+				if (index2 == 2 && RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP02]") > -1 && changewep == -1){ changewep = 1;} else{	if (index2 == 2) { index2--;}}
+				if (index2 == 1 && RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP01]") > -1 && changewep == -1){ changewep = 0;} else{	if (index2 == 1) { index2--;}}
+				if (index2 == 0 && RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP10]") > -1 && SuperWeapons == 1 && changewep == -1){ changewep = 9;} else{	if(index2 == 0) { index2 = 9; }}
+				if (index2 == 9 && RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP09]") > -1 && changewep == -1){ changewep = 8;} else{	if (index2 == 9) { index2--;}}
+				if (index2 == 8 && RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP08]") > -1 && changewep == -1){ changewep = 7;} else{	if (index2 == 8) { index2--;}}
+				if (index2 == 7 && RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP07]") > -1 && changewep == -1){ changewep = 6;} else{	if (index2 == 7) { index2--;}}
+				if (index2 == 6 && RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP06]") > -1 && changewep == -1){ changewep = 5;} else{	if (index2 == 6) { index2--;}}
+				if (index2 == 5 && RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP05]") > -1 && changewep == -1){ changewep = 4;} else{	if (index2 == 5) { index2--;}}
+				if (index2 == 4 && RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP04]") > -1 && changewep == -1){ changewep = 3;} else{	if (index2 == 4) { index2--;}}
+				if (index2 == 3 && RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP03]") > -1 && changewep == -1){ changewep = 2;} else{	if (index2 == 3) { index2--;}}
+				if (index2 == 2 && RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP02]") > -1 && changewep == -1){ changewep = 1;} else{	if (index2 == 2) { index2--;}}
+				if (index2 == 1 && RoomMultiplayerMenu.roomAllowedWeapons.IndexOf ("[WEP01]") > -1 && changewep == -1){ changewep = 0; return;} else{	if (index2 == 1) { index2--;}}
 				
 			}
 

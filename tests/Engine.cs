@@ -10,7 +10,7 @@ public abstract class EngineTest : IDisposable
 	protected EngineTest()
 	{
 		EngineLoop.Reset();
-		RoomMultiplayerMenu.Awooledweops = RoomMultiplayerMenu.AllWeapons;
+		RoomMultiplayerMenu.roomAllowedWeapons = RoomMultiplayerMenu.AllWeapons;
 	}
 
 	public void Dispose()

@@ -81,9 +81,9 @@ public class MenuTests : EngineTest
 		Assert.Equal(CloudRegionCode.eu, PhotonNetwork.CloudRegion);
 		Assert.True(menu.lob.activeSelf && !menu.uiLobby.activeSelf && !menu.moreGames.activeSelf);
 
-		ConnectMenu.chooseserve = true;
+		ConnectMenu.serverChosen = true;
 		Command("call ServerChose.chooseserverondisconect");
-		Assert.False(PhotonNetwork.connected || ConnectMenu.chooseserve);
+		Assert.False(PhotonNetwork.connected || ConnectMenu.serverChosen);
 		Assert.True(menu.uiLobby.activeSelf && menu.moreGames.activeSelf && !menu.lob.activeSelf);
 
 		Command("call ServerChose.OpenCharacterMenu");
@@ -234,7 +234,7 @@ public class MenuTests : EngineTest
 		Command("call RoomMultiplayerMenu.CreateRoom YouVsBots");
 		PlayerPrefs.SetString("Player2", Characters(2)[1].gameObject.name);
 		Assert.Equal("YouVsBots", room.gameMode);
-		Assert.Equal((string)PhotonNetwork.room.CustomProperties["AllowedWeapons"], RoomMultiplayerMenu.Awooledweops);
+		Assert.Equal((string)PhotonNetwork.room.CustomProperties["AllowedWeapons"], RoomMultiplayerMenu.roomAllowedWeapons);
 		Assert.Equal(0, PhotonNetwork.player.CustomProperties["Kills"]);
 		Assert.Equal(room.maxAi, room.aiAlive.Count(b => b));
 
@@ -265,7 +265,7 @@ public class MenuTests : EngineTest
 		foreach (string score in new[] { "Team1Score", "Team2Score", "Team3Score" })
 			Assert.Equal(0, properties[score]);
 		Assert.Equal("[WEP01][WEP03]", properties["AllowedWeapons"]);
-		Assert.Equal("[WEP01][WEP03]", RoomMultiplayerMenu.Awooledweops);
+		Assert.Equal("[WEP01][WEP03]", RoomMultiplayerMenu.roomAllowedWeapons);
 		Assert.Empty(RoomMultiplayerMenu.instance.aiAlive);
 	}
 

@@ -113,7 +113,7 @@ public class PlayerTests : EngineTest
 	public void RoomRefusedSlotShowsNoticeAndWheelSkipsIt()
 	{
 		WeaponManager manager = Match("DM");
-		RoomMultiplayerMenu.Awooledweops = "[WEP01][WEP02][WEP04][WEP05]";
+		RoomMultiplayerMenu.roomAllowedWeapons = "[WEP01][WEP02][WEP04][WEP05]";
 		Press(KeyCode.Alpha3, 0.7f);
 		Assert.True(Shown(Refused));
 		Assert.Equal(0, manager.index);
@@ -153,7 +153,7 @@ public class PlayerTests : EngineTest
 		// Ten slots, all allowed by the room: only the page URL check is left to refuse slot 10.
 		List<WeaponScript> spare = manager.availableWeapons.Where(w => !manager.allWeapons.Contains(w)).ToList();
 		manager.allWeapons.AddRange(spare.Concat(manager.allWeapons.Skip(1)).Take(5));
-		RoomMultiplayerMenu.Awooledweops = RoomMultiplayerMenu.AllWeapons;
+		RoomMultiplayerMenu.roomAllowedWeapons = RoomMultiplayerMenu.AllWeapons;
 		Assert.Equal("", Application.absoluteURL);
 
 		Press(KeyCode.Alpha0, 0.7f);
