@@ -66,7 +66,7 @@ public class AI : MonoBehaviour
         aggroSound = aggroSounds[Random.Range(0, aggroSounds.Length)];
         attackSound = attackSounds[UnityEngine.Random.Range(0, attackSounds.Length)];
         // Saved so the stopping distance can be restored whenever an attack starts.
-        orignStopDist = navMeshAgent.stoppingDistance;
+        originalStopDist = navMeshAgent.stoppingDistance;
     }
 
     private void Start()
@@ -177,13 +177,13 @@ public class AI : MonoBehaviour
                         state = States.Attack;
                         objectToAttack = player;
                         OnStartAttack();
-                        navMeshAgent.stoppingDistance = orignStopDist;
+                        navMeshAgent.stoppingDistance = originalStopDist;
                     }
                 }
             }
         }
     }
-    float orignStopDist;
+    float originalStopDist;
 
     /// <summary>
     /// Sets the chase target and plays the aggro sound only if no source within 10 units is already
@@ -196,11 +196,11 @@ public class AI : MonoBehaviour
         if (patrol)
         {
             bool playSound = false;
-            foreach (AudioSource go in FindObjectsOfType<AudioSource>())
+            foreach (AudioSource source in FindObjectsOfType<AudioSource>())
             {
-                if (go.clip == aggroSound)
+                if (source.clip == aggroSound)
                 {
-                    if ((go.gameObject.transform.position - transform.position).magnitude < 10f)
+                    if ((source.gameObject.transform.position - transform.position).magnitude < 10f)
                     {
                         playSound = true;
                     }
@@ -242,11 +242,11 @@ public class AI : MonoBehaviour
             {
                 once = true;
                 bool playSound = false;
-                foreach (AudioSource go in FindObjectsOfType<AudioSource>())
+                foreach (AudioSource source in FindObjectsOfType<AudioSource>())
                 {
-                    if (go.clip == aggroSound)
+                    if (source.clip == aggroSound)
                     {
-                        if ((go.gameObject.transform.position - transform.position).magnitude < 10f)
+                        if ((source.gameObject.transform.position - transform.position).magnitude < 10f)
                         {
                             playSound = true;
                         }
@@ -289,13 +289,13 @@ public class AI : MonoBehaviour
                 {
                     transform.LookAt(objectToAttack.transform.position);
                     var ws = gameObject.transform.GetComponentInChildren<WeaponSync>();
-                    RaycastHit hitt;
+                    RaycastHit hit;
                     // Fires only when the muzzle ray hits the player within stoppingDistance + 1,
                     // so cover stops the shot.
-                    Physics.Raycast(ws.firePoint.transform.position, ws.firePoint.transform.forward, out hitt, navMeshAgent.stoppingDistance + 1);
-                    if (hitt.transform)
+                    Physics.Raycast(ws.firePoint.transform.position, ws.firePoint.transform.forward, out hit, navMeshAgent.stoppingDistance + 1);
+                    if (hit.transform)
                     {
-                        if (hitt.transform.root.gameObject.CompareTag("Player"))
+                        if (hit.transform.root.gameObject.CompareTag("Player"))
                         {
                             navMeshAgent.isStopped = true;
                             StartCoroutine(DoAttack());
@@ -467,7 +467,7 @@ public class AI : MonoBehaviour
             objectToAttack = AmmoDisplay.instance.transform.root.gameObject;
             state = States.Attack;
             OnStartAttack();
-            navMeshAgent.stoppingDistance = orignStopDist;
+            navMeshAgent.stoppingDistance = originalStopDist;
         }
         if (health <= 0) return;
         health -= dmg;

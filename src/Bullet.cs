@@ -148,10 +148,10 @@ public class Bullet : MonoBehaviour {
                         {
                             // A head hit that does not kill deals AIDamageMin, not
                             // HeadShotDamageMin.
-                            float damageMin3 = AIDamageMin;
+                            float damageMinAi = AIDamageMin;
                             if (hit.transform.root.GetComponent<MultiplayerAi>() != null)
                             {
-                                hit.transform.root.gameObject.GetComponent<MultiplayerAi>().DamageAI(damageMin3,PhotonNetwork.player);
+                                hit.transform.root.gameObject.GetComponent<MultiplayerAi>().DamageAI(damageMinAi,PhotonNetwork.player);
                             }
                             else
                             {
@@ -165,15 +165,15 @@ public class Bullet : MonoBehaviour {
                 {                                
                         if(multi.health > 0)               
                         {
-                        float damageMin3 = AIDamageMin;
+                        float damageMinAi = AIDamageMin;
                         float damageMinHead = HeadShotDamageMin;
                         float damageMinBody = BulletDamageMin;
                         // Body hits test and deal AIDamageMin.
-                        if (multi.health - damageMin3 <= 0)
+                        if (multi.health - damageMinAi <= 0)
                             {
                                 if (hit.transform.root.GetComponent<MultiplayerAi>() != null)
                                 {
-                                    hit.transform.root.gameObject.GetComponent<MultiplayerAi>().DamageAI(damageMin3,PhotonNetwork.player);;
+                                    hit.transform.root.gameObject.GetComponent<MultiplayerAi>().DamageAI(damageMinAi,PhotonNetwork.player);;
                                 }
                                 else
                                 {
@@ -200,7 +200,7 @@ public class Bullet : MonoBehaviour {
                             {
                                 if (hit.transform.root.GetComponent<MultiplayerAi>() != null)
                                 {
-                                    hit.transform.root.gameObject.GetComponent<MultiplayerAi>().DamageAI(damageMin3,PhotonNetwork.player);
+                                    hit.transform.root.gameObject.GetComponent<MultiplayerAi>().DamageAI(damageMinAi,PhotonNetwork.player);
                                 }
                                 else
                                 {
@@ -218,7 +218,7 @@ public class Bullet : MonoBehaviour {
             }
             else if (hit.transform.root.GetComponent<PlayerNetworkController>())
             {
-                float damageMin3 = AIDamageMin;
+                float damageMinAi = AIDamageMin;
                 float damageMinHead = HeadShotDamageMin;
                 float damageMinBody = BulletDamageMin;
                 // Players take damage only through HitBox colliders, receiving BulletDamageMin via

@@ -103,11 +103,11 @@ public class FloatingImage : MonoBehaviour {
     public bool CanBeSeenByCamera(GameObject obj)
     {
         if (Camera.main == null) { return false; }
-        var _camM = GeometryUtility.CalculateFrustumPlanes(Camera.main);
+        var planes = GeometryUtility.CalculateFrustumPlanes(Camera.main);
         // Objects without a collider have no bounds to test and are treated as off-screen.
         if (obj.GetComponent<Collider>() == null)
             return false;
-        if (GeometryUtility.TestPlanesAABB(_camM, obj.GetComponent<Collider>().bounds))
+        if (GeometryUtility.TestPlanesAABB(planes, obj.GetComponent<Collider>().bounds))
             return true;
         return false;
     }

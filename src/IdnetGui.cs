@@ -642,13 +642,13 @@ public class IdnetGui : MonoBehaviour
                 {
                     // Timer scores are milliseconds; the cast to int truncates any fraction, and
                     // values above int.MaxValue overflow.
-                    int SCORE = (int) highscores[i].Score;
-                    TimeSpan t = TimeSpan.FromSeconds(SCORE / 1000);
+                    int score = (int) highscores[i].Score;
+                    TimeSpan t = TimeSpan.FromSeconds(score / 1000);
                     string answer =
                         string.Format("{0:D2}:{1:D2}:{2:D3}",
                             t.Minutes,
                             t.Seconds,
-                            SCORE - SCORE / 1000 * 1000);
+                            score - score / 1000 * 1000);
 
                    
                     GUI.Label(
@@ -1218,26 +1218,26 @@ public class IdnetGui : MonoBehaviour
             GUI.TextArea(new Rect(BoxRect.x, BoxRect.y + 41f + 6f, BoxRect.width, 59f), Gui.StatusText,
                 Gui.responseStyle);
 
-            float styleNum;
+            float closeButtonInset;
             float between = 0f;
             // The leaderboard's larger top padding needs the close button and logo moved further
             // in.
             if (Gui.Cfsm.ActiveType == typeof(LeaderboardState))
             {
-                styleNum = 14f;
+                closeButtonInset = 14f;
                 between = 10.5f;
             }
             else
             {
-                styleNum = 3f;
+                closeButtonInset = 3f;
                 between = 3f;
             }
 
             // Closing also clears the timer and reverse flags, so the next leaderboard opens in
             // plain score mode unless the caller sets them again.
             if (GUI.Button(
-                new Rect(BoxRect.x + (BoxRect.width - CLOSE_BUTTON_WIDTH_HEIGHT - styleNum),
-                    BoxRect.y + (styleNum + 9.259259f), CLOSE_BUTTON_WIDTH_HEIGHT, CLOSE_BUTTON_WIDTH_HEIGHT),
+                new Rect(BoxRect.x + (BoxRect.width - CLOSE_BUTTON_WIDTH_HEIGHT - closeButtonInset),
+                    BoxRect.y + (closeButtonInset + 9.259259f), CLOSE_BUTTON_WIDTH_HEIGHT, CLOSE_BUTTON_WIDTH_HEIGHT),
                 Gui.CloseButtonTexture, GUIStyle.none))
             {
                 Idnet.I.CloseGui();

@@ -44,7 +44,7 @@ public class MultiplayerAi : Photon.MonoBehaviour
     public new Animation animation;
 
     private NavMeshAgent navMeshAgent;
-    private float orignStopDist;
+    private float originalStopDist;
 
     public Clip[] clips;
 
@@ -79,7 +79,7 @@ public class MultiplayerAi : Photon.MonoBehaviour
 
         navMeshAgent = GetComponent<NavMeshAgent>();
         defaultSpeed = navMeshAgent.speed;
-        orignStopDist = navMeshAgent.stoppingDistance;
+        originalStopDist = navMeshAgent.stoppingDistance;
 
         if (!animation)
         {
@@ -251,7 +251,7 @@ public class MultiplayerAi : Photon.MonoBehaviour
         {
             state = AiStates.Attack;
             navMeshAgent.SetDestination(objectToAttack.transform.position);
-            navMeshAgent.stoppingDistance = orignStopDist;
+            navMeshAgent.stoppingDistance = originalStopDist;
         }
     }
 
@@ -269,7 +269,7 @@ public class MultiplayerAi : Photon.MonoBehaviour
                         objectToAttack = player;
                         state = AiStates.Attack;
                         navMeshAgent.SetDestination(objectToAttack.transform.position);
-                        navMeshAgent.stoppingDistance = orignStopDist;
+                        navMeshAgent.stoppingDistance = originalStopDist;
                         break;
                     }
                 }
@@ -284,7 +284,7 @@ public class MultiplayerAi : Photon.MonoBehaviour
         }
         
             lastGo = objectToAttack;
-        navMeshAgent.stoppingDistance = orignStopDist;
+        navMeshAgent.stoppingDistance = originalStopDist;
 
         if (navMeshAgent.steeringTarget - transform.position != Vector3.zero)
         {
@@ -414,7 +414,7 @@ public class MultiplayerAi : Photon.MonoBehaviour
                             photonView.RPC("GGO", PhotonTargets.All);
                         }
 
-                        navMeshAgent.stoppingDistance = orignStopDist;
+                        navMeshAgent.stoppingDistance = originalStopDist;
                     }
                     else
                     {

@@ -96,7 +96,7 @@ public class MultiplayerWaveManager : Photon.PunBehaviour
             }
         }
 
-        StartCoroutine(Awake2());
+        StartCoroutine(WaitForServerTime());
     }
     [PunRPC]
     public void SetMaxAi(int max)
@@ -108,7 +108,7 @@ public class MultiplayerWaveManager : Photon.PunBehaviour
     /// Server time rounds to 0 until it is known. Only after that does the master stamp the first
     /// countdown start.
     /// </summary>
-    IEnumerator Awake2()
+    IEnumerator WaitForServerTime()
     {
 
         while (Math.Round(PhotonNetwork.time) == 0)

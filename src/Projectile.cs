@@ -55,9 +55,9 @@ public class Projectile : MonoBehaviour {
         if (exploded)
             return;
         exploded = true;
-        GameObject expU = Instantiate(this.explosion, transform.position, rotation);
+        GameObject explosionObject = Instantiate(this.explosion, transform.position, rotation);
         // ExplosionDamage reads this to decide whether to deal damage.
-        expU.GetComponent<ExplosionDamage>().isRemote = isRemote;
+        explosionObject.GetComponent<ExplosionDamage>().isRemote = isRemote;
         ParticleSystem pSystem = GetComponentInChildren<ParticleSystem>();
         if (pSystem)
             pSystem.Stop();

@@ -51,9 +51,9 @@ public class Wave
     public Wave(string msg, List<WaveAi> wa, AudioClip s, List<Transform> spawns)
     {
         List<WaveAi> AiTemp = new List<WaveAi>();
-        foreach (WaveAi waiAi in wa)
+        foreach (WaveAi waveAi in wa)
         {
-            AiTemp.Add(new WaveAi((GameObject)Resources.Load(waiAi.prefab.name), waiAi.numberToSpawn));
+            AiTemp.Add(new WaveAi((GameObject)Resources.Load(waveAi.prefab.name), waveAi.numberToSpawn));
         }
         sound = s;
         spawnPoints = spawns;

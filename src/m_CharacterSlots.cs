@@ -64,13 +64,13 @@ public class m_CharacterSlots : MonoBehaviour
 
         foreach (var item in resGOs)
         {
-            m_CharacterData ID = item.GetComponentInChildren<m_CharacterData>();
+            m_CharacterData characterData = item.GetComponentInChildren<m_CharacterData>();
 
-            if (ID)
+            if (characterData)
             {
-                if(ID.gameObject.name != "Example")
+                if(characterData.gameObject.name != "Example")
                 {
-                    inputs1.Add(ID);
+                    inputs1.Add(characterData);
                 }
             }
 
@@ -80,13 +80,13 @@ public class m_CharacterSlots : MonoBehaviour
 
         foreach (var item in resGOs2)
         {
-            m_CharacterData ID = item.GetComponentInChildren<m_CharacterData>();
+            m_CharacterData characterData = item.GetComponentInChildren<m_CharacterData>();
 
-            if (ID)
+            if (characterData)
             {
-                if (ID.gameObject.name != "Example")
+                if (characterData.gameObject.name != "Example")
                 {
-                    inputs2.Add(ID);
+                    inputs2.Add(characterData);
                 }
             }
 
@@ -95,13 +95,13 @@ public class m_CharacterSlots : MonoBehaviour
 
         foreach (var item in resGOs3)
         {
-            m_CharacterData ID = item.GetComponentInChildren<m_CharacterData>();
+            m_CharacterData characterData = item.GetComponentInChildren<m_CharacterData>();
 
-            if (ID)
+            if (characterData)
             {
-                if (ID.gameObject.name != "Example")
+                if (characterData.gameObject.name != "Example")
                 {
-                    inputs3.Add(ID);
+                    inputs3.Add(characterData);
                 }
             }
 
@@ -109,18 +109,18 @@ public class m_CharacterSlots : MonoBehaviour
         }
 
 
-        Button team1but;
+        Button characterButton;
         Text buttonText;
         GameObject isSelected;
 
         foreach (m_CharacterData input in inputs1)
         {
-            team1but = Instantiate(team_prefab, team1_content.transform).GetComponent<Button>();
-            buttonText = team1but.gameObject.GetComponentInChildren<Text>();
+            characterButton = Instantiate(team_prefab, team1_content.transform).GetComponent<Button>();
+            buttonText = characterButton.gameObject.GetComponentInChildren<Text>();
             // The prefab layout is fixed: child 0 holds the icon Image and child 2 is the selected
             // marker.
-            team1but.transform.GetChild(0).gameObject.GetComponent<Image>().sprite = input.Icon;
-            isSelected = team1but.transform.GetChild(2).gameObject;
+            characterButton.transform.GetChild(0).gameObject.GetComponent<Image>().sprite = input.Icon;
+            isSelected = characterButton.transform.GetChild(2).gameObject;
 
             // "Char1: <name>" set to 1 means the character has been picked before; "Player1" holds
             // the equipped name.
@@ -149,10 +149,10 @@ public class m_CharacterSlots : MonoBehaviour
 
             yield return null;
 
-            team1but.onClick.RemoveAllListeners();
+            characterButton.onClick.RemoveAllListeners();
             // The lambda captures the loop variable; C# 5 and later give each iteration its own
             // copy, so each button keeps its own character.
-            team1but.onClick.AddListener(() => {
+            characterButton.onClick.AddListener(() => {
                 // The first click marks the character as picked and equips it, later clicks only
                 // equip it; both then rebuild all three panels.
                 if (m_PrefsHandler.GetInt("Char1: " + input.gameObject.name, 0) == 1)
@@ -174,10 +174,10 @@ public class m_CharacterSlots : MonoBehaviour
 
         foreach (m_CharacterData input in inputs2)
         {
-            team1but = Instantiate(team_prefab, team2_content.transform).GetComponent<Button>();
-            buttonText = team1but.gameObject.GetComponentInChildren<Text>();
-            team1but.transform.GetChild(0).gameObject.GetComponent<Image>().sprite = input.Icon;
-            isSelected = team1but.transform.GetChild(2).gameObject;
+            characterButton = Instantiate(team_prefab, team2_content.transform).GetComponent<Button>();
+            buttonText = characterButton.gameObject.GetComponentInChildren<Text>();
+            characterButton.transform.GetChild(0).gameObject.GetComponent<Image>().sprite = input.Icon;
+            isSelected = characterButton.transform.GetChild(2).gameObject;
 
             // Same scheme as team 1 with keys "Char2: <name>" and "Player2".
             if (m_PrefsHandler.GetInt("Char2: " + input.gameObject.name, 0) == 1)
@@ -200,8 +200,8 @@ public class m_CharacterSlots : MonoBehaviour
 
             yield return null;
 
-            team1but.onClick.RemoveAllListeners();
-            team1but.onClick.AddListener(() => {
+            characterButton.onClick.RemoveAllListeners();
+            characterButton.onClick.AddListener(() => {
                 if (m_PrefsHandler.GetInt("Char2: " + input.gameObject.name, 0) == 1)
                 {
                     m_PrefsHandler.SetString("Player2", input.gameObject.name);
@@ -220,10 +220,10 @@ public class m_CharacterSlots : MonoBehaviour
 
         foreach (m_CharacterData input in inputs3)
         {
-            team1but = Instantiate(team_prefab, team3_content.transform).GetComponent<Button>();
-            buttonText = team1but.gameObject.GetComponentInChildren<Text>();
-            team1but.transform.GetChild(0).gameObject.GetComponent<Image>().sprite = input.Icon;
-            isSelected = team1but.transform.GetChild(2).gameObject;
+            characterButton = Instantiate(team_prefab, team3_content.transform).GetComponent<Button>();
+            buttonText = characterButton.gameObject.GetComponentInChildren<Text>();
+            characterButton.transform.GetChild(0).gameObject.GetComponent<Image>().sprite = input.Icon;
+            isSelected = characterButton.transform.GetChild(2).gameObject;
 
             // Same scheme as team 1 with keys "Char3: <name>" and "Player3".
             if (m_PrefsHandler.GetInt("Char3: " + input.gameObject.name, 0) == 1)
@@ -246,8 +246,8 @@ public class m_CharacterSlots : MonoBehaviour
 
             yield return null;
 
-            team1but.onClick.RemoveAllListeners();
-            team1but.onClick.AddListener(() => {
+            characterButton.onClick.RemoveAllListeners();
+            characterButton.onClick.AddListener(() => {
                 if (m_PrefsHandler.GetInt("Char3: " + input.gameObject.name, 0) == 1)
                 {
                     m_PrefsHandler.SetString("Player3", input.gameObject.name);

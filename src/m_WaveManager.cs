@@ -227,12 +227,12 @@ public class m_WaveManager : PunBehaviour
         // folder makes Random.Range return 0 and resGOs[0] throws.
         GameObject[] resGOs = Resources.LoadAll<GameObject>("WaveAI/" + folders[randFolder].Folder);
         int index = Random.Range(0, resGOs.Length);
-        int rindex = Random.Range(0, SpawnPoints.Length);
+        int spawnIndex = Random.Range(0, SpawnPoints.Length);
         if (PhotonNetwork.masterClient != null)
         {
             // A scene object survives the master leaving, so enemies persist through a master
             // switch.
-            PhotonNetwork.InstantiateSceneObject("WaveAI/" + folders[randFolder].Folder + "/" + resGOs[index].name, SpawnPoints[rindex].transform.position, SpawnPoints[rindex].transform.rotation, 0, null);
+            PhotonNetwork.InstantiateSceneObject("WaveAI/" + folders[randFolder].Folder + "/" + resGOs[index].name, SpawnPoints[spawnIndex].transform.position, SpawnPoints[spawnIndex].transform.rotation, 0, null);
         }
         // Counters rise even if no instance was created, so the wave still counts this slot.
         CurrentSpawnAmount += 1;
@@ -487,16 +487,16 @@ public class m_WaveManager : PunBehaviour
     {
         // Blank entries such as in "A,,B" or a trailing comma are skipped; names are not trimmed.
         var splitted = WaveList[CurrentWave].Folder.Split(',');
-        List<SplitAiFolders> folder = new List<SplitAiFolders>();
-        foreach (var folders in splitted)
+        List<SplitAiFolders> folders = new List<SplitAiFolders>();
+        foreach (var folder in splitted)
         {
-            if(string.IsNullOrEmpty(folders) == false)
+            if(string.IsNullOrEmpty(folder) == false)
             {
-                folder.Add(new SplitAiFolders(folders));
+                folders.Add(new SplitAiFolders(folder));
             }
         }
 
-        return folder;
+        return folders;
     }
 }
 
