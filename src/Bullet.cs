@@ -63,7 +63,7 @@ public class Bullet : MonoBehaviour {
                     // The impact prefab is picked by matching the hit object's tag to the prefab's
                     // name.
                     if(hit.transform.tag == impactObjects[i].name){
-                        GameObject obj = Instantiate(impactObjects[i],hit.point,rotation);
+                        Instantiate(impactObjects[i],hit.point,rotation);
                     }
                 }
             }
@@ -84,7 +84,7 @@ public class Bullet : MonoBehaviour {
                     {
                         int t2Score = (int)PhotonNetwork.room.CustomProperties["Team2Score"];
                         t2Score++;
-                        ExitGames.Client.Photon.Hashtable team2Props = new ExitGames.Client.Photon.Hashtable() { { "Team2Score", t2Score } };;
+                        ExitGames.Client.Photon.Hashtable team2Props = new ExitGames.Client.Photon.Hashtable() { { "Team2Score", t2Score } };
                         PhotonNetwork.room.SetCustomProperties(team2Props);
                     }
                     hit.transform.root.GetComponent<PlayerDamage>().ICEDoDamage(damageMin);
@@ -173,7 +173,7 @@ public class Bullet : MonoBehaviour {
                             {
                                 if (hit.transform.root.GetComponent<MultiplayerAi>() != null)
                                 {
-                                    hit.transform.root.gameObject.GetComponent<MultiplayerAi>().DamageAI(damageMinAi,PhotonNetwork.player);;
+                                    hit.transform.root.gameObject.GetComponent<MultiplayerAi>().DamageAI(damageMinAi,PhotonNetwork.player);
                                 }
                                 else
                                 {

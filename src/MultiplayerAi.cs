@@ -386,7 +386,7 @@ public class MultiplayerAi : Photon.MonoBehaviour
                     Color.green);
 
                 if (Vector3.Angle(transform.forward, objectToAttack.transform.position - transform.position) <= 90 && hit.transform &&
-                    hit.transform.root.transform.GetComponent<PlayerDamage>())
+                    hit.transform.root.GetComponent<PlayerDamage>())
                 {
                     navMeshAgent.isStopped = true;
 
@@ -406,7 +406,7 @@ public class MultiplayerAi : Photon.MonoBehaviour
                         Color.red);
 
                     if (hit.transform &&
-                        ((hit.transform.root.transform).GetComponent<PlayerDamage>()))
+                        hit.transform.root.GetComponent<PlayerDamage>())
                     {
                         if (!isAttacking)
                         {

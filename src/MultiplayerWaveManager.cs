@@ -372,7 +372,7 @@ public class MultiplayerWaveManager : Photon.PunBehaviour
                 //Random zombie to spawn
                 int randomZombie = new System.Random(System.DateTime.Now.Millisecond).Next(0, zombieWaves[0].Ai.Count);
                 //Spawn it and add him to list
-                GameObject g = (GameObject)PhotonNetwork.Instantiate(zombieWaves[0].Ai[randomZombie].prefab.name, zombieWaves[0].spawnPoints[pick].position, Quaternion.identity, 0);
+                GameObject g = PhotonNetwork.Instantiate(zombieWaves[0].Ai[randomZombie].prefab.name, zombieWaves[0].spawnPoints[pick].position, Quaternion.identity, 0);
                 // The next wave starts only once both this list and the current wave's Ai list are
                 // empty.
                 aiAlive.Add(g);
